@@ -191,9 +191,8 @@ public class CanvasRecaScript : CanvasScript
                     {
                         addPlay = true;
                         addObj = Instantiate(clickMe);
-                        // The gold comes from the row slot cloneCoun, while the row's label shows
-                        // RaceReward[j] for the finishing place.
-                        goldReward = Prefs.RaceReward[cloneCoun];
+                        // The gold is the reward of the finishing place, as the row's label shows.
+                        goldReward = Prefs.RaceReward[j];
                     }
                     else
                         addObj = Instantiate(clickObj);

@@ -597,6 +597,7 @@ public class CanvasScript : MonoBehaviour {
 
     private void VideoMagnetNextClick2()
     {
+        GameController.GetGameController().IsStartMagnet = true;
         Replay();
     }
 

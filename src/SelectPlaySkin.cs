@@ -241,8 +241,7 @@ public class SelectPlaySkin : MonoBehaviour
 			if(CurrencyController.DebitGold(Prefs.BGSkinLockCondition[type]%40000)){
 				videoSkinType = type;
 				VideoBGSkinLock();//成功
-				// Sends this component's name, not the background number.
-				UrlController.instance.UploadGameMove("Menu","LockSkinGold",new Dictionary<string, object>{{"Skin",name}},null);
+				UrlController.instance.UploadGameMove("Menu","LockSkinGold",new Dictionary<string, object>{{"Skin",type}},null);
 			}else{
 				Toast.instance.ShowMessage("lack of coins!",1.5f);
 			}

@@ -1,0 +1,63 @@
+using UnityEngine;
+
+/// <summary>
+/// On each hook. While the player is within reach (radius × PlayRange) its joint is in
+/// Player.activeHooks, the hooks a tap can attach to; it leaves the list when the player is out of
+/// reach, but not while it is the hook being held.
+/// </summary>
+public class HookTriggerScript : MonoBehaviour
+{
+	/// <summary>Reach in world units before the PlayRange multiplier.</summary>
+	public float radius = 4f;
+
+	AnchoredJoint2D joint;
+
+	void Start()
+	{
+		joint = GetComponent<AnchoredJoint2D>();
+	}
+
+	void Update()
+	{
+		if (Player.instance == null)
+			return;
+		bool listed = Player.instance.activeHooks.Contains(joint);
+		if (InReach(Player.instance))
+		{
+			if (!listed)
+				Player.instance.activeHooks.Add(joint);
+		}
+		else if (listed && Player.instance.currentHook != gameObject)
+		{
+			Player.instance.activeHooks.Remove(joint);
+		}
+	}
+
+	bool InReach(Player player)
+	{
+		float reach = radius * GameController.GetGameController().PlayRange;
+		Vector3 distance = player.transform.position - transform.position;
+		distance.z = 0;
+		return distance.magnitude <= reach;
+	}
+
+	/// <summary>
+	/// Shows or hides the hook's action circle (child "cercle").
+	/// </summary>
+	public void SetActionCercle(bool show)
+	{
+		Transform cercle = transform.Find("cercle");
+		if (cercle != null)
+			cercle.gameObject.SetActive(show);
+	}
+
+	/// <summary>
+	/// Called when the player lets go of this hook: drops it from the list if the player has left
+	/// its reach by then.
+	/// </summary>
+	public void DettachingToHook(Player player)
+	{
+		if (!InReach(player))
+			player.activeHooks.Remove(joint);
+	}
+}

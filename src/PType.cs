@@ -1,0 +1,9 @@
+/// <summary>
+/// Store product type of an IAPItem.
+/// </summary>
+public enum PType
+{
+	Consumable,
+	NonConsumable,
+	Subscription
+}

@@ -1,0 +1,74 @@
+// Stand-in for the iTween tweening plug-in (not the real iTween): only Hash, MoveTo and ScaleTo
+// with "position"/"scale" and "time", done by a small component that steps the object each frame.
+using System.Collections;
+using UnityEngine;
+
+public class iTween
+{
+	/// <summary>
+	/// Key/value pairs: Hash("position", end, "time", 1f).
+	/// </summary>
+	public static Hashtable Hash(params object[] args)
+	{
+		Hashtable hash = new Hashtable();
+		for (int i = 0; i + 1 < args.Length; i += 2)
+		{
+			hash[args[i]] = args[i + 1];
+		}
+		return hash;
+	}
+
+	/// <summary>
+	/// Moves the object's world position to "position" over "time" seconds.
+	/// </summary>
+	public static void MoveTo(GameObject target, Hashtable args)
+	{
+		iTweenStep step = target.AddComponent<iTweenStep>();
+		step.scale = false;
+		step.from = target.transform.position;
+		step.to = (Vector3)args["position"];
+		step.time = Seconds(args);
+	}
+
+	/// <summary>
+	/// Scales the object (localScale) to "scale" over "time" seconds.
+	/// </summary>
+	public static void ScaleTo(GameObject target, Hashtable args)
+	{
+		iTweenStep step = target.AddComponent<iTweenStep>();
+		step.scale = true;
+		step.from = target.transform.localScale;
+		step.to = (Vector3)args["scale"];
+		step.time = Seconds(args);
+	}
+
+	static float Seconds(Hashtable args)
+	{
+		return args.ContainsKey("time") ? System.Convert.ToSingle(args["time"]) : 1f;
+	}
+}
+
+/// <summary>
+/// One running tween: lerps from "from" to "to" by elapsed / time, then removes itself.
+/// </summary>
+public class iTweenStep : MonoBehaviour
+{
+	public bool scale;
+	public Vector3 from;
+	public Vector3 to;
+	public float time;
+	float elapsed;
+
+	void Update()
+	{
+		elapsed += Time.deltaTime;
+		float t = (time <= 0 || elapsed >= time) ? 1 : elapsed / time;
+		Vector3 value = Vector3.Lerp(from, to, t);
+		if (scale)
+			transform.localScale = value;
+		else
+			transform.position = value;
+		if (t >= 1)
+			Destroy(this);
+	}
+}
