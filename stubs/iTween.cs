@@ -23,11 +23,7 @@ public class iTween
 	/// </summary>
 	public static void MoveTo(GameObject target, Hashtable args)
 	{
-		iTweenStep step = target.AddComponent<iTweenStep>();
-		step.scale = false;
-		step.from = target.transform.position;
-		step.to = (Vector3)args["position"];
-		step.time = Seconds(args);
+		Tween(target, false, target.transform.position, (Vector3)args["position"], args);
 	}
 
 	/// <summary>
@@ -35,10 +31,15 @@ public class iTween
 	/// </summary>
 	public static void ScaleTo(GameObject target, Hashtable args)
 	{
+		Tween(target, true, target.transform.localScale, (Vector3)args["scale"], args);
+	}
+
+	static void Tween(GameObject target, bool scale, Vector3 from, Vector3 to, Hashtable args)
+	{
 		iTweenStep step = target.AddComponent<iTweenStep>();
-		step.scale = true;
-		step.from = target.transform.localScale;
-		step.to = (Vector3)args["scale"];
+		step.scale = scale;
+		step.from = from;
+		step.to = to;
 		step.time = Seconds(args);
 	}
 

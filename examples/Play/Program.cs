@@ -23,6 +23,8 @@ public static class Program
             if (words[0] == "quit") break;
             Console.WriteLine(Run(words));
         }
+        // Unity writes the prefs to disk when the application quits.
+        PlayerPrefs.Save();
         Scenes.server.Stop();
     }
 
