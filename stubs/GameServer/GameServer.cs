@@ -58,7 +58,8 @@ namespace GameServer
 			listener.Prefixes.Add(Url + "/");
 			listener.Start();
 			HttpListener current = listener;
-			Task.Run(() => Serve(current));
+			// Its own thread, so the game's thread pool never waits for the server.
+			new System.Threading.Thread(() => Serve(current)) { IsBackground = true }.Start();
 		}
 
 		public void Stop()
@@ -69,14 +70,14 @@ namespace GameServer
 			listener = null;
 		}
 
-		async Task Serve(HttpListener current)
+		void Serve(HttpListener current)
 		{
 			while (current.IsListening)
 			{
 				HttpListenerContext context;
 				try
 				{
-					context = await current.GetContextAsync();
+					context = current.GetContext();
 				}
 				catch (Exception)
 				{

@@ -90,7 +90,6 @@ namespace UnityEngine
         public Vector2 velocity;
         public float angularVelocity;
         public bool freezeRotation;
-        public float gravityScale = 1;
         public RigidbodyType2D bodyType
         {
             get => type;
@@ -114,7 +113,6 @@ namespace UnityEngine
     {
         public GameObject gameObject;
         public Rigidbody2D rigidbody;
-        public Collider2D collider;
     }
 
     public class Joint2D : Behaviour
@@ -147,7 +145,7 @@ namespace UnityEngine
     /// </summary>
     public static class Physics2D
     {
-        public static Vector2 gravity = new Vector2(0, -9.81f);
+        static readonly Vector2 gravity = new Vector2(0, -9.81f);
         static readonly HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
 
         internal static void Step()
@@ -156,7 +154,7 @@ namespace UnityEngine
             var objects = Engine.ActiveObjects();
             foreach (var rb in objects.SelectMany(g => g.GetComponents<Rigidbody2D>()).Where(b => b.bodyType != RigidbodyType2D.Static))
             {
-                if (rb.bodyType == RigidbodyType2D.Dynamic) rb.velocity += gravity * rb.gravityScale * dt;
+                if (rb.bodyType == RigidbodyType2D.Dynamic) rb.velocity += gravity * dt;
                 rb.transform.position += (Vector3)(rb.velocity * dt);
                 if (!rb.freezeRotation && rb.angularVelocity != 0)
                     rb.transform.rotation = Quaternion.Euler(0, 0, rb.transform.eulerAngles.z + rb.angularVelocity * dt);
@@ -191,8 +189,8 @@ namespace UnityEngine
                     }
                     else
                     {
-                        Engine.SendToObject(a.gameObject, "OnCollisionEnter2D", new Collision2D { gameObject = b.gameObject, rigidbody = bb, collider = b });
-                        Engine.SendToObject(b.gameObject, "OnCollisionEnter2D", new Collision2D { gameObject = a.gameObject, rigidbody = ba, collider = a });
+                        Engine.SendToObject(a.gameObject, "OnCollisionEnter2D", new Collision2D { gameObject = b.gameObject, rigidbody = bb });
+                        Engine.SendToObject(b.gameObject, "OnCollisionEnter2D", new Collision2D { gameObject = a.gameObject, rigidbody = ba });
                     }
                 }
         }

@@ -147,18 +147,14 @@ namespace UnityEngine
             }
         }
 
-        static T Get<T>(string key, T defaultValue, JsonValueKind kind) =>
-            Values.TryGetValue(key, out var v) && v.ValueKind == kind ? v.Deserialize<T>() : defaultValue;
         static void Set<T>(string key, T value) { Values[key] = JsonSerializer.SerializeToElement(value); }
 
         public static int GetInt(string key, int defaultValue = 0) =>
             Values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number && v.TryGetInt32(out int i) ? i : defaultValue;
         public static void SetInt(string key, int value) => Set(key, value);
-        public static float GetFloat(string key, float defaultValue = 0) => Get(key, defaultValue, JsonValueKind.Number);
-        public static void SetFloat(string key, float value) => Set(key, value);
-        public static string GetString(string key, string defaultValue = "") => Get(key, defaultValue, JsonValueKind.String);
+        public static string GetString(string key, string defaultValue = "") =>
+            Values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.String ? v.GetString() : defaultValue;
         public static void SetString(string key, string value) => Set(key, value);
-        public static bool HasKey(string key) => Values.ContainsKey(key);
         public static void DeleteAll() => Values.Clear();
         public static void Save()
         {
