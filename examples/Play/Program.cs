@@ -13,7 +13,7 @@ public static class Program
     public static void Main(string[] args)
     {
         Scenes.Boot(args.Length > 1 ? args[1] : Path.Combine(Environment.CurrentDirectory, "playdata"));
-        Console.WriteLine("game server stand-in at " + Scenes.server.Url);
+        Console.WriteLine("game server stand-in at " + UrlController.instance.serverUrl);
         Engine.LoadNow(args.Length > 0 ? args[0] : "1");
         string line;
         while (!Application.quitRequested && (line = Console.ReadLine()) != null)

@@ -21,12 +21,15 @@ public static class Scenes
         Application.persistentDataPath = dataPath;
         if (server != null) return;
         server = new GameServer.Server();
-        server.Start(int.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_PORT"), out int port) ? port : 0);
+        int.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_PORT"), out int port);
+        string url = "http://127.0.0.1:" + port;
+        try { server.Start(port); url = server.Url; }
+        catch (System.Net.HttpListenerException) when (port != 0) { Debug.Log("another game's server stand-in listens at " + url); }
         Engine.Build(() =>
         {
             RegisterPrefabs();
             var services = new GameObject("Services");
-            services.AddComponent<UrlController>().serverUrl = server.Url;
+            services.AddComponent<UrlController>().serverUrl = url;
             services.AddComponent<AppsFlyerStartUp>();
         });
         Advertisement.GetAdvertisement();
@@ -264,8 +267,9 @@ public static class Scenes
     {
         var cam = Obj("MainCamera", tag: "MainCamera");
         cam.AddComponent<Camera>();
-        Obj("Background").AddComponent<Image>();
-        GameObject.Find("Background").AddComponent<BgMove2>();
+        var background = Obj("Background");
+        background.AddComponent<Image>();
+        background.AddComponent<BgMove2>();
         BuildToast();
         var canvas = Obj("Canvas");
         canvas.AddComponent<Canvas>();
