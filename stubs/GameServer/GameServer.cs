@@ -35,8 +35,8 @@ namespace GameServer
 		/// <summary>Base address without a trailing slash, e.g. http://127.0.0.1:5000.</summary>
 		public string Url { get; private set; }
 
-		/// <summary>Runs stored so far.</summary>
-		public int RunCount { get { lock (sync) return runs.Count; } }
+		/// <summary>Runs of that level stored so far.</summary>
+		public int RunsOf(string level) { lock (sync) return runs.Count(r => r.Level == level); }
 
 		/// <summary>The events received so far, one line each as printed.</summary>
 		public string[] Events { get { lock (sync) return events.ToArray(); } }

@@ -9,7 +9,7 @@ public class LevelTests : Harness
     [Fact]
     public void J1_TapsAndReleasesWinLevelOneWithOneStarGoldAndTheClearRecorded()
     {
-        int runs = Scenes.server.RunCount;
+        int runs = Scenes.server.RunsOf("1");
         Load("1");
         Frames(90);
         Assert.Equal(Vector3.zero, Player.instance.transform.localScale);
@@ -23,13 +23,13 @@ public class LevelTests : Harness
         Assert.Equal(Prefs.StarReward[0], Gold);
         Assert.Equal(2, Prefs.PassLevel);
         Assert.True(ServerPrinted("server: Game win {\"Level\":1,\"starRating\":1}"));
-        Assert.True(Until(() => Scenes.server.RunCount > runs));
+        Assert.True(Until(() => Scenes.server.RunsOf("1") > runs));
     }
 
     [Fact]
     public void J2_DoingNothingLosesWithTheFailSoundThenTheOverPanelAndUploadsTheLoss()
     {
-        int runs = Scenes.server.RunCount;
+        int runs = Scenes.server.RunsOf("1");
         Load("1");
         Assert.True(Until(() => !Player.instance.GetComponent<SpriteRenderer>().enabled, 400));
         Assert.Equal("Sounds/fail", Audio.lastOneShot.name);
@@ -38,7 +38,7 @@ public class LevelTests : Harness
         Assert.True(Shown("Canvas/Over"));
         Assert.Equal("0%", Text("Canvas/Over/StarsJdt/Text"));
         Assert.True(ServerPrinted("server: Game lose {\"Level\":1,\"starRating\":1}"));
-        Assert.True(Until(() => Scenes.server.RunCount > runs));
+        Assert.True(Until(() => Scenes.server.RunsOf("1") > runs));
     }
 
     [Theory]

@@ -26,9 +26,8 @@ public class RaceTests : Harness
     {
         Prefs.RaceLevel = Prefs.PassRaceLevel = 4;
         for (int i = 1; i <= 5; i++) UserData.GetManager().SaveRecJson("203-" + i, Recording(41, 2000));
-        int runs = Scenes.server.RunCount;
         for (int i = 0; i < 2; i++) UrlController.instance.SetLevelData(1, "203", 40, 100, Recording(41, 2000));
-        Assert.True(SpinWait.SpinUntil(() => Scenes.server.RunCount == runs + 2, 5000));
+        Assert.True(SpinWait.SpinUntil(() => Scenes.server.RunsOf("203") == 2, 5000));
         Load("203");
         HangThenFinish(() => Named("PlayerClone(Clone)").Count == 7);
         Assert.Equal(7, Find("Canvas/Level/jd/you").transform.childCount);

@@ -72,9 +72,8 @@ public class ReplayTests : Harness
     [Fact]
     public void J6_ServerGhostFetchesTheFirstStoredRunOfTheLevelAndPlaysIt()
     {
-        int runs = Scenes.server.RunCount;
         UrlController.instance.SetLevelData(0, "60", 3, 0, Recording(30, 100));
-        Assert.True(SpinWait.SpinUntil(() => Scenes.server.RunCount > runs, 5000));
+        Assert.True(SpinWait.SpinUntil(() => Scenes.server.RunsOf("60") == 1, 5000));
         PlayerReplay.replayIndex = 0;
         Load("60");
         Assert.True(Until(() => Named("PlayerReplay(Clone)").Any(g => g.transform.position.x > 29)));
