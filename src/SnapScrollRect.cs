@@ -7,14 +7,11 @@ public class SnapScrollRect : MonoBehaviour
 {
 	public float pageWidth = 1080;
 
-	int curPage;
-
 	/// <summary>
 	/// Places child i at x = (i - n) × pageWidth, so page n sits at the centre.
 	/// </summary>
 	public void SetPages(int n)
 	{
-		curPage = n;
 		for (int i = 0; i < transform.childCount; i++)
 		{
 			Transform page = transform.GetChild(i);

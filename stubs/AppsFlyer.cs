@@ -6,21 +6,16 @@ using UnityEngine;
 
 public static class AppsFlyer
 {
-	static string devKey, appID;
-
 	public static void setAppsFlyerKey(string key)
 	{
-		devKey = key;
 	}
 
 	public static void setAppID(string id)
 	{
-		appID = id;
 	}
 
 	public static void init(string key, string callbackObject)
 	{
-		devKey = key;
 		Debug.Log("AppsFlyer: init");
 	}
 
