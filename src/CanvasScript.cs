@@ -666,6 +666,9 @@ public class CanvasScript : MonoBehaviour {
         // the level is unlocked when that key holds "1".
         if (PlayerPrefs.GetString(clickedLevel) == "1") 
 		{
+			if (clickedLevel.Contains("s")) Prefs.SecretCurLevel = int.Parse(clickedLevel.Substring(1));
+			else if (int.Parse(clickedLevel) >= 200) Prefs.RaceLevel = int.Parse(clickedLevel) - 199;
+			else Prefs.CurLevel = int.Parse(clickedLevel);
 			SceneManager.LoadScene(clickedLevel);
 		}
 		else 

@@ -7,8 +7,9 @@ using UnityEngine;
 /// </summary>
 public class HookTriggerScript : MonoBehaviour
 {
-	/// <summary>Reach in world units before the PlayRange multiplier.</summary>
-	public float radius = 4f;
+	/// <summary>Reach in world units before the PlayRange multiplier: at PlayRange 1 the first hook, 5.66
+	/// from where the ball starts, is in reach.</summary>
+	public float radius = 6f;
 
 	AnchoredJoint2D joint;
 

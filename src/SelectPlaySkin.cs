@@ -190,10 +190,10 @@ public class SelectPlaySkin : MonoBehaviour
 	public void SelectSkin(GameObject _object){
 		var type = int.Parse(_object.name);
 		var skinLock = Prefs.GetSkinLock();
-		oldSelectClone.GetComponent<Image>().sprite = spriteAtlas.GetSprite("frame");
+		if(oldSelectClone != null)oldSelectClone.GetComponent<Image>().sprite = spriteAtlas.GetSprite("frame");
 		// Only an unlocked cell has select and unSelect children switched; a locked one keeps its
 		// lock overlay.
-		if(skinLock[oldSelect] == 1){//原来解锁的显示 瑞开
+		if(oldSelectClone != null && skinLock[oldSelect] == 1){//原来解锁的显示 瑞开
 			oldSelectClone.transform.Find("select").gameObject.SetActive(false);
 			oldSelectClone.transform.Find("unSelect").gameObject.SetActive(true);
 		}

@@ -1,8 +1,10 @@
 // The start: does Unity's part and no more. Boots the game with its stand-ins, loads the scene named
 // on the command line and reads one command a line from standard input (see README.md).
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -35,22 +37,34 @@ public static class Program
         switch (words[0])
         {
             case "frames":
-                for (int i = int.Parse(arg); i > 0 && !Application.quitRequested; i--) Engine.Frame();
+                for (int i = int.Parse(arg); i > 0 && !Application.quitRequested; i--) Frame();
                 return $"t={Time.time:0.00}";
-            case "down": Input.PressMouse(); Engine.Frame(); return "down";
-            case "up": Input.ReleaseMouse(); Engine.Frame(); return "up";
-            case "move": Input.mousePosition = new Vector3(float.Parse(arg), float.Parse(words[2])); Engine.Frame(); return "mouse " + Input.mousePosition;
+            case "down": Input.PressMouse(); Frame(); return "down";
+            case "up": Input.ReleaseMouse(); Frame(); return "up";
+            case "move": Input.mousePosition = new Vector3(float.Parse(arg), float.Parse(words[2])); Frame(); return "mouse " + Input.mousePosition;
             case "key":
                 var key = Enum.Parse<KeyCode>(arg, true);
-                Input.PressKey(key); Engine.Frame(); Input.ReleaseKey(key); Engine.Frame();
+                Input.PressKey(key); Frame(); Input.ReleaseKey(key); Frame();
                 return "key " + key;
-            case "hold": Input.PressKey(Enum.Parse<KeyCode>(arg, true)); Engine.Frame(); return "hold " + arg;
-            case "free": Input.ReleaseKey(Enum.Parse<KeyCode>(arg, true)); Engine.Frame(); return "free " + arg;
+            case "hold": Input.PressKey(Enum.Parse<KeyCode>(arg, true)); Frame(); return "hold " + arg;
+            case "free": Input.ReleaseKey(Enum.Parse<KeyCode>(arg, true)); Frame(); return "free " + arg;
             case "click": return Click(arg);
             case "show": return Show(arg);
             case "scene": Engine.LoadNow(arg); return "scene " + arg;
             default: return "commands: frames N, down, up, move X Y, key K, hold K, free K, click PATH, show [PATH], scene NAME, quit";
         }
+    }
+
+    static readonly Stopwatch clock = Stopwatch.StartNew();
+    static long due;
+
+    /// <summary>One frame in real time: 0.02 s, the engine's fixed step, as Unity runs them.</summary>
+    static void Frame()
+    {
+        due = Math.Max(due, clock.ElapsedMilliseconds) + 20;
+        Engine.Frame();
+        int wait = (int)(due - clock.ElapsedMilliseconds);
+        if (wait > 0) Thread.Sleep(wait);
     }
 
     /// <summary>The object at a path such as "Canvas/Over/Replay", active only.</summary>
@@ -70,7 +84,7 @@ public static class Program
         if (button == null || !button.enabled) return "no button to click at " + path;
         EventSystem.current.currentSelectedGameObject = go;
         button.onClick.Invoke();
-        Engine.Frame();
+        Frame();
         return "clicked " + path;
     }
 

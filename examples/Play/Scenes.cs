@@ -115,7 +115,7 @@ public static class Scenes
             Art(ball);
             ball.AddComponent<LineRenderer>().enabled = false;
             ball.AddComponent<TrailRenderer>();
-            if (ghost == "PlayerClone") ball.AddComponent<PlayerClone>();
+            if (ghost == "PlayerClone") ball.AddComponent<PlayerClone>().number = 0; // server ghosts keep their run
             else ball.AddComponent<PlayerReplay>().m_bolleffect = bollEffect;
             Obj("name", root.transform).AddComponent<TextMesh>();
         }
@@ -159,7 +159,7 @@ public static class Scenes
             hook.AddComponent<HookTriggerScript>();
             Art(Obj("cercle", hook.transform, active: false));
         }
-        foreach (var x in new[] { 7f, 19f, 31f })
+        foreach (var x in isRace ? new float[0] : new[] { 7f, 19f, 31f }) // a race's canvas counts no stars
         {
             var star = Obj("star", x: x, y: 3, tag: "star");
             Art(star, "star");
@@ -292,14 +292,18 @@ public static class Scenes
         }
         for (int i = 1; i <= 3; i++) Picture(t, "bg/bg" + i);
         Btn(t, "Return", shop, "Return");
+        var home = Obj("Home"); // the menu beneath the shop
+        home.AddComponent<Canvas>();
+        Btn(home.transform, "LevelSelection", home.AddComponent<CanvasScript>(), "LevelSelection");
     }
 
-    /// <summary>One button a scene, named after it; a cleared one opens.</summary>
+    /// <summary>One button a scene, named after it (a cleared one opens), and Home.</summary>
     static void BuildLevelSelection()
     {
         var canvas = Obj("Canvas");
         var c = canvas.AddComponent<CanvasScript>();
         foreach (var level in new[] { "1", "2", "3", "4", "5", "s1", "s2", "200", "201" })
             Btn(canvas.transform, level, c, "LevelButtonClicked");
+        Btn(canvas.transform, "Home", c, "HomeBtn");
     }
 }

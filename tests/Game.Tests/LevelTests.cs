@@ -27,6 +27,17 @@ public class LevelTests : Harness
     }
 
     [Fact]
+    public void FromLevelFifteenTheReachIsShortestAndLongerSwingsStillWin()
+    {
+        Prefs.CurLevel = Prefs.PassLevel = 15;
+        Load("15");
+        Frames(110);
+        for (int i = 0; i < 6; i++) Tap(50, 15);
+        Assert.True(Until(() => Shown("Canvas/LevelComplete"), 300));
+        Assert.Equal(16, Prefs.PassLevel);
+    }
+
+    [Fact]
     public void J2_DoingNothingLosesWithTheFailSoundThenTheOverPanelAndUploadsTheLoss()
     {
         int runs = Scenes.server.RunsOf("1");

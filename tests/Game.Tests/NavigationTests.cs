@@ -26,6 +26,21 @@ public class NavigationTests : Harness
         Assert.Equal("Menu", Scene);
     }
 
+    [Fact]
+    public void ALevelOpenedFromTheSelectionPlaysAndIsCreditedAsItself()
+    {
+        for (int level = 1; level <= 4; level++) Prefs.SetLevelPass(level);
+        Prefs.CurLevel = Prefs.PassLevel = 5;
+        Load("LevelSelection");
+        Click("Canvas/3");
+        Frames(1);
+        Assert.Equal("Level - 3", Text("Canvas/Level/lvl"));
+        QuickWin();
+        Assert.Equal(5, Prefs.PassLevel);
+        Assert.Equal(0, Prefs.GetLevelPass(5));
+        Assert.True(ServerPrinted("server: Game win {\"Level\":3,\"starRating\":1}"));
+    }
+
     [Theory]
     [InlineData(129, "51")] // level 130 is past MaxLevle 100: scenes cycle through 21..100
     [InlineData(4, "5")]

@@ -25,20 +25,26 @@ public class RaceTests : Harness
     public void J7_RaceAgainstServerAndLocalGhostsRanksTheFinishersAndGoesOnToTheNextRace()
     {
         Prefs.RaceLevel = Prefs.PassRaceLevel = 4;
-        for (int i = 1; i <= 5; i++) UserData.GetManager().SaveRecJson("203-" + i, Recording(41, 2000));
-        for (int i = 0; i < 2; i++) UrlController.instance.SetLevelData(1, "203", 40, 100, Recording(41, 2000));
+        for (int i = 1; i <= 5; i++) UserData.GetManager().SaveRecJson("203-" + i, Recording(41, 2000)); // 40 s
+        for (int i = 0; i < 2; i++) UrlController.instance.SetLevelData(1, "203", 40, 100, Recording(41, 200)); // 4 s
         Assert.True(SpinWait.SpinUntil(() => Scenes.server.RunsOf("203") == 2, 5000));
         Load("203");
-        HangThenFinish(() => Named("PlayerClone(Clone)").Count == 7);
+        Frames(76); // the ball asks the server for its ghosts at 1.5 s; the local ones come from 2 s
+        int frames = 76;
+        Assert.True(Until(() => { Thread.Sleep(4); return Named("PlayerClone(Clone)").Count == 2 || ++frames > 100; }));
+        Assert.Equal(2, Named("PlayerClone(Clone)").Count);
+        WinByTaps(frames); // the level-1 taps, through the race's hooks and past its ghosts
+
+        Assert.Empty(Engine.errors);
         Assert.Equal(7, Find("Canvas/Level/jd/you").transform.childCount);
         Assert.Equal(1, Find("Canvas/Level/jd/me").transform.childCount);
         Assert.Equal(new[] { "1", "2", "3", "4", "5" }, Rows.Select(r => RowText(r, "rankiText")));
-        Assert.Equal("cloneMe(Clone)", Rows[0].name);
+        Assert.Equal(new[] { "6", "6" }, Rows.Take(2).Select(r => RowText(r, "time").Split(':')[0])); // 1.5 s + 0.5 s + their 4 s run
+        Assert.Equal("cloneMe(Clone)", Rows[2].name);
         Assert.Equal(new[] { "race7", "race8", "race9" }, Rows.Take(3).Select(r => r.Find("rankimage").GetComponent<Image>().sprite.name));
         Assert.False(Rows[3].Find("rankimage").gameObject.activeSelf);
-        Assert.Matches(@"^\d+:\d+$", RowText(Rows[0], "time"));
-        Assert.Equal(Prefs.RaceReward[0].ToString(), RowText(Rows[0], "reward"));
-        Assert.Equal(Prefs.RaceReward[0], Gold);
+        Assert.Equal(Prefs.RaceReward[2].ToString(), RowText(Rows[2], "reward"));
+        Assert.Equal(Prefs.RaceReward[2], Gold);
         Click("Canvas/LevelComplete/Next");
         Assert.Equal("204", Scene);
     }

@@ -61,6 +61,17 @@ public class SkinTests : Harness
     }
 
     [Fact]
+    public void WithALevelSkinCurrentAShopSkinIsSelected()
+    {
+        Prefs.SetSkinLock(4);
+        Prefs.CurSkin = 4;
+        OpenShop(0);
+        Click(Coins + "1");
+        Assert.Equal(1, Prefs.CurSkin);
+        Assert.True(Shown(Coins + "1/select"));
+    }
+
+    [Fact]
     public void VideoSkinUnlocksAfterTheRewardedVideo()
     {
         OpenShop(0);
