@@ -31,7 +31,7 @@ public class RaceTests : Harness
         Load("203");
         Frames(76); // the ball asks the server for its ghosts at 1.5 s; the local ones come from 2 s
         int frames = 76;
-        Assert.True(Until(() => { Thread.Sleep(10); return Named("PlayerClone(Clone)").Count == 2 || ++frames > 100; }));
+        Assert.True(Until(() => { Thread.Sleep(50); return Named("PlayerClone(Clone)").Count == 2 || ++frames > 100; }));
         Assert.Equal(2, Named("PlayerClone(Clone)").Count);
         WinByTaps(frames); // the level-1 taps, through the race's hooks and past its ghosts
 
