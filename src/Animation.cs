@@ -65,6 +65,8 @@ public class Animation : MonoBehaviour
     void off()
     {
         isCollided = false;
+        frames = 0;
+        deltaTime = 0;
         spRenderer.sprite = sprites[0];
     }
 }

@@ -144,6 +144,7 @@ public class CanvasScript : MonoBehaviour {
         // Screen pixels have their origin at the bottom-left and the canvas child at its centre;
         // on a 1080x1920 screen a tap at (540,960) maps to (0,0).
         clickGameObgect.transform.localPosition = vector3- new Vector3(Screen.width/2, Screen.height/2);
+        CancelInvoke("ClickScreenActice");
         Invoke("ClickScreenActice",1);
     }
 

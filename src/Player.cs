@@ -256,7 +256,8 @@ public class Player : MonoBehaviour, PlayData
 	/// <summary>
 	/// Sorts active hooks into four quadrants around the ball: 0 ahead and above, 1 ahead and
 	/// below, 2 behind and above, 3 behind and below. The nearest hook of the first non-empty
-	/// quadrant in that order is taken, so a far hook ahead and above beats a close one behind.
+	/// quadrant in that order is taken, so a far hook ahead and above beats a close one behind. A
+	/// hook still held is passed over ahead and above unless it is the only one there.
 	/// </summary>
 	void AttachingToHook()
 	{
@@ -278,7 +279,7 @@ public class Player : MonoBehaviour, PlayData
 					{
 						if (currentHook != null)
 						{
-							if (currentHook == activeHooks[i])
+							if (currentHook == activeHooks[i].gameObject)
 							{
 								curHook = activeHooks[i];
 								continue;
@@ -324,6 +325,7 @@ public class Player : MonoBehaviour, PlayData
 				if (curHook != null)
 				{
 					firstHooks[0] = curHook;
+					distans[0] = (transform.position - curHook.transform.position).magnitude;
 				}
 			}
 			// Every hook lands in one quadrant and beats the 1,000,000 start distance unless it is
@@ -470,7 +472,7 @@ public class Player : MonoBehaviour, PlayData
 
 	void PlayGameUpdate()
 	{
-		gameTime += Time.deltaTime;
+		if (m_iseffect) gameTime += Time.deltaTime;
 		if (!gameOver && m_iseffect)
 		{
 			if (Input.GetMouseButtonDown(0))
@@ -776,7 +778,7 @@ public class Player : MonoBehaviour, PlayData
 		// "200". SetLevelData gets 0 here and 1 in WinGame.
 		if (SceneManager.GetActiveScene().name.Contains("s"))
 		{
-			UrlController.instance.UploadGameMove("Game", "WinTime",
+			UrlController.instance.UploadGameMove("Game", "LoseTime",
 				new Dictionary<string, object>() 
 				{ 
 					{ "Level","s"+Prefs.SecretCurLevel},
@@ -788,7 +790,7 @@ public class Player : MonoBehaviour, PlayData
 		}
 		else if (int.Parse(SceneManager.GetActiveScene().name) < 200)
 		{
-			UrlController.instance.UploadGameMove("Game", "WinTime",
+			UrlController.instance.UploadGameMove("Game", "LoseTime",
 				new Dictionary<string, object>()
 				{
 					{ "Level",Prefs.CurLevel},
@@ -800,7 +802,7 @@ public class Player : MonoBehaviour, PlayData
 		}
         else
         {
-			UrlController.instance.UploadGameMove("Game", "WinTime",
+			UrlController.instance.UploadGameMove("Game", "LoseTime",
 				new Dictionary<string, object>()
 				{
 					{ "Level",199 + Prefs.RaceLevel},
@@ -834,8 +836,8 @@ public class Player : MonoBehaviour, PlayData
             transform.localEulerAngles = new Vector3(0, 0, Vector3.Angle(rb2d.velocity.normalized, Vector3.down) - 180);
             rb2d.freezeRotation = true;
             cScript.Invoke("LevelCompletePanel", 2f);
-            rb2d.bodyType = RigidbodyType2D.Static;
             overVelocity = new Vector3(rb2d.velocity.normalized.x, rb2d.velocity.normalized.y) * 0.05f;
+            rb2d.bodyType = RigidbodyType2D.Static;
             rb2d.velocity = Vector2.zero;
             cScript.WinSource();
             m_camera.SetActive(true);

@@ -64,11 +64,11 @@ public class PlayerReplay :MonoBehaviour {
 		
 		Invoke("ActiomOver",0.5f);
 		
-		replayIndex++;
+		int index = ++replayIndex;
 		//获得播放的数据
-		UrlController.instance.LoadLevelData(SceneManager.GetActiveScene().name,replayIndex,(string dataTxt)=>
+		UrlController.instance.LoadLevelData(SceneManager.GetActiveScene().name,index,(string dataTxt)=>
 		{
-			nameText.GetComponent<TextMesh>().text = ""+SceneManager.GetActiveScene().name+"_"+replayIndex;
+			nameText.GetComponent<TextMesh>().text = ""+SceneManager.GetActiveScene().name+"_"+index;
 			Debug.Log(dataTxt);//读取路径数据			
 			PlayerMovieDataList data = UserData.GetManager().GetRecJsonFromUrl(dataTxt);
 			// GetRecJsonFromUrl's result is used without a null check. With an empty list,
@@ -90,6 +90,7 @@ public class PlayerReplay :MonoBehaviour {
 		// here.
 		if(!StartReplay)return;
 		if(movieTimeCur >= actionTimeRec.Length){//移动到最后一个位置
+			Destroy(m_bolleffect);
 			Destroy(gameObject.transform.parent.gameObject);
 			return;
 		}			

@@ -190,7 +190,7 @@ public class SelectPlaySkin : MonoBehaviour
 	public void SelectSkin(GameObject _object){
 		var type = int.Parse(_object.name);
 		var skinLock = Prefs.GetSkinLock();
-		if(oldSelectClone != null)oldSelectClone.GetComponent<Image>().sprite = spriteAtlas.GetSprite("frame");
+		if(oldSelectClone != null)oldSelectClone.GetComponent<Image>().sprite = spriteAtlas.GetSprite(skinLock[oldSelect] == 1 ? "frame" : "frameNo");
 		// Only an unlocked cell has select and unSelect children switched; a locked one keeps its
 		// lock overlay.
 		if(oldSelectClone != null && skinLock[oldSelect] == 1){//原来解锁的显示 瑞开
@@ -220,7 +220,7 @@ public class SelectPlaySkin : MonoBehaviour
 	public void SelectBGSkin(GameObject _object){
 		var type = int.Parse(_object.name);
 		var skinLock = Prefs.GetBGSkinLock();
-		oldSelectBGClone.GetComponent<Image>().sprite = spriteAtlas.GetSprite("frame");
+		oldSelectBGClone.GetComponent<Image>().sprite = spriteAtlas.GetSprite(skinLock[oldBGSelect] == 1 ? "frame" : "frameNo");
 		if(skinLock[oldBGSelect] == 1){//原来解锁的显示 瑞开
 			oldSelectBGClone.transform.Find("select").gameObject.SetActive(false);
 			oldSelectBGClone.transform.Find("unSelect").gameObject.SetActive(true);

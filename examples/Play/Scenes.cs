@@ -174,7 +174,7 @@ public static class Scenes
         var bounce = Obj("Bounce", x: 25, y: -4);
         Art(bounce, "bounce1");
         Box(bounce, 4, 0.5f, false);
-        bounce.AddComponent<BouncePlatforms2>().sprites = new[] { Resources.Load<Sprite>("bounce1"), Resources.Load<Sprite>("bounce2") };
+        bounce.AddComponent<BouncePlatforms2>().sprites = new[] { Resources.Load<Sprite>("bounce1"), Resources.Load<Sprite>("bounce2"), Resources.Load<Sprite>("bounce3") };
         Box(Obj("Finish", x: 40, tag: "Finish"), 1, 60, true);
         Box(Obj("GameOver", x: 20, y: -9.5f, tag: "GameOver"), 200, 1, true);
         Obj("ReplayStart", y: 2).AddComponent<ReplayStart>();

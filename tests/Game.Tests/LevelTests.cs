@@ -157,9 +157,15 @@ public class LevelTests : Harness
         Frames(5);
         Assert.Equal("platform3", SpriteOf("Platform"));
         Assert.True(Until(() => SpriteOf("Platform") == "platform1", 10));
+        Put(13, -3, false); // a second contact plays the frames again from the first
+        Assert.True(Until(() => SpriteOf("Platform") != "platform1", 40));
+        Assert.Equal("platform2", SpriteOf("Platform"));
         Put(25, -3, false);
         Assert.True(Until(() => SpriteOf("Bounce") == "bounce2", 40));
         Assert.True(Until(() => Player.instance.transform.position.y > -2.5f, 20));
+        Assert.True(Until(() => SpriteOf("Bounce") == "bounce1", 20));
+        Assert.True(Until(() => SpriteOf("Bounce") != "bounce1", 150)); // the ball falls back on it
+        Assert.Equal("bounce2", SpriteOf("Bounce"));
     }
 
     [Fact]

@@ -39,7 +39,7 @@ public class RaceTests : Harness
         Assert.Equal(7, Find("Canvas/Level/jd/you").transform.childCount);
         Assert.Equal(1, Find("Canvas/Level/jd/me").transform.childCount);
         Assert.Equal(new[] { "1", "2", "3", "4", "5" }, Rows.Select(r => RowText(r, "rankiText")));
-        Assert.Equal(new[] { "6", "6" }, Rows.Take(2).Select(r => RowText(r, "time").Split(':')[0])); // 1.5 s + 0.5 s + their 4 s run
+        Assert.Equal(new[] { "4", "4" }, Rows.Take(2).Select(r => RowText(r, "time").Split(':')[0])); // their 4 s run, timed from the ball's appearance
         Assert.Equal("cloneMe(Clone)", Rows[2].name);
         Assert.Equal(new[] { "race7", "race8", "race9" }, Rows.Take(3).Select(r => r.Find("rankimage").GetComponent<Image>().sprite.name));
         Assert.False(Rows[3].Find("rankimage").gameObject.activeSelf);
