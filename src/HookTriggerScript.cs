@@ -43,20 +43,20 @@ public class HookTriggerScript : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Shows or hides the hook's action circle (child "cercle").
+	/// Shows or hides the hook's action circle (child "circle").
 	/// </summary>
-	public void SetActionCercle(bool show)
+	public void SetActionCircle(bool show)
 	{
-		Transform cercle = transform.Find("cercle");
-		if (cercle != null)
-			cercle.gameObject.SetActive(show);
+		Transform circle = transform.Find("circle");
+		if (circle != null)
+			circle.gameObject.SetActive(show);
 	}
 
 	/// <summary>
 	/// Called when the player lets go of this hook: drops it from the list if the player has left
 	/// its reach by then.
 	/// </summary>
-	public void DettachingToHook(Player player)
+	public void DetachingFromHook(Player player)
 	{
 		if (!InReach(player))
 			player.activeHooks.Remove(joint);

@@ -106,7 +106,7 @@ public class Player : MonoBehaviour, PlayData
 		}
 	}
 
-    IEnumerator CreaPlauClone()
+    IEnumerator CreatePlayerClones()
     {
 		yield return new WaitForSeconds(0.5f);
 		string name = SceneManager.GetActiveScene().name;
@@ -145,7 +145,7 @@ public class Player : MonoBehaviour, PlayData
 		m_camera = transform.Find("Camera").gameObject;
 		m_camera.transform.Find("shendan").GetComponent<SpriteRenderer>().sprite = playerFinishLift;
 		rb2d.bodyType = RigidbodyType2D.Static;
-		// Hidden at scale zero and frozen as Static until ActiomOver, 2 seconds after Start
+		// Hidden at scale zero and frozen as Static until ActionOver, 2 seconds after Start
 		// (CountTime at 1.5, then 0.5 more).
 		transform.localScale = Vector3.zero;
 		Invoke("CountTime", 1.5f);
@@ -173,7 +173,7 @@ public class Player : MonoBehaviour, PlayData
 		m_bolleffect.transform.Find("ball").GetComponent<SpriteRenderer>().sprite = playerBallSprite;
 		GameObject obj = Instantiate(Resources.Load<GameObject>("Prefab/JianTou"));
 		obj.transform.position = new Vector3(-0.4f, 5, 0);
-		Invoke("ActiomOver", .5f);
+		Invoke("ActionOver", .5f);
 		// The list belongs to GameController and outlives the scene. It is cleared only for a live
 		// run, so a reload in replay mode plays back the last recording.
 		actionTimeRec = GameController.GetGameController().actionTimeRec;
@@ -186,7 +186,7 @@ public class Player : MonoBehaviour, PlayData
 			playerMovieData.p = transform.position;
 			playerMovieData.a = transform.rotation;
 			actionTimeRec.Add(playerMovieData);
-			StartCoroutine(CreaPlauClone());
+			StartCoroutine(CreatePlayerClones());
 		}
 
 		Application.targetFrameRate = 60;
@@ -212,7 +212,7 @@ public class Player : MonoBehaviour, PlayData
 			}
 		}
 	}
-	void ActiomOver()
+	void ActionOver()
 	{
 		transform.localScale = Vector3.one * .2f;
 		rb2d.bodyType = RigidbodyType2D.Dynamic;
@@ -267,12 +267,12 @@ public class Player : MonoBehaviour, PlayData
 				cScript.guide.SetActive(false);
 			MMVibrationManager.Haptic(HapticTypes.MediumImpact);
 			cScript.audioSource.PlayOneShot(cScript.swing);
-			float[] distans = new float[] { 1000000, 1000000, 1000000, 1000000 };
+			float[] distances = new float[] { 1000000, 1000000, 1000000, 1000000 };
 			AnchoredJoint2D[] firstHooks = new AnchoredJoint2D[4];
 			AnchoredJoint2D curHook = null;
 			for (int i = 0; i < activeHooks.Count; i++)
 			{
-				float tem = (transform.position - activeHooks[i].transform.position).magnitude;
+				float distance = (transform.position - activeHooks[i].transform.position).magnitude;
 				if (activeHooks[i].transform.position.x >= transform.position.x)
 				{
 					if (activeHooks[i].transform.position.y >= transform.position.y)
@@ -285,18 +285,18 @@ public class Player : MonoBehaviour, PlayData
 								continue;
 							}
 						}
-						if (tem <= distans[0])
+						if (distance <= distances[0])
 						{
 							firstHooks[0] = activeHooks[i];
-							distans[0] = tem;
+							distances[0] = distance;
 						}
 					}
 					else
 					{
-						if (tem <= distans[1])
+						if (distance <= distances[1])
 						{
 							firstHooks[1] = activeHooks[i];
-							distans[1] = tem;
+							distances[1] = distance;
 						}
 					}
 				}
@@ -304,18 +304,18 @@ public class Player : MonoBehaviour, PlayData
 				{
 					if (activeHooks[i].transform.position.y >= transform.position.y)
 					{
-						if (tem <= distans[2])
+						if (distance <= distances[2])
 						{
 							firstHooks[2] = activeHooks[i];
-							distans[2] = tem;
+							distances[2] = distance;
 						}
 					}
 					else
 					{
-						if (tem <= distans[3])
+						if (distance <= distances[3])
 						{
 							firstHooks[3] = activeHooks[i];
-							distans[3] = tem;
+							distances[3] = distance;
 						}
 					}
 				}
@@ -325,28 +325,28 @@ public class Player : MonoBehaviour, PlayData
 				if (curHook != null)
 				{
 					firstHooks[0] = curHook;
-					distans[0] = (transform.position - curHook.transform.position).magnitude;
+					distances[0] = (transform.position - curHook.transform.position).magnitude;
 				}
 			}
 			// Every hook lands in one quadrant and beats the 1,000,000 start distance unless it is
 			// that far away, so firstHook is set here whenever activeHooks is non-empty.
 			AnchoredJoint2D firstHook = null;
-			float minDistans = 10f;
+			float minDistance = 10f;
 			for (int i = 0; i < firstHooks.Length; i++)
 			{
 				if (firstHooks[i] != null)
 				{
 					firstHook = firstHooks[i];
-					minDistans = distans[i];
+					minDistance = distances[i];
 					break;
 				}
 			}
 			AnchoredJoint2D joint = firstHook;
 			joint.connectedBody = rb2d;
 			if (firstHook.gameObject.GetComponent<SpringJoint2D>() != null)
-				firstHook.gameObject.GetComponent<SpringJoint2D>().distance = minDistans;
+				firstHook.gameObject.GetComponent<SpringJoint2D>().distance = minDistance;
 			currentHook = firstHook.gameObject;
-			currentHook.GetComponent<HookTriggerScript>().SetActionCercle(true);
+			currentHook.GetComponent<HookTriggerScript>().SetActionCircle(true);
 			joint.GetComponent<SpriteRenderer>().sprite = activehookSprite;
 
 			if (rb2d.velocity.x < 0)
@@ -411,20 +411,20 @@ public class Player : MonoBehaviour, PlayData
 		}
 	}
 
-	void dettachingToHook()
+	void DetachingFromHook()
 	{
 		isMoving = false;
 		line.enabled = false;
 		m_pull = 0;
 		if (currentHook != null)
 		{
-			AnchoredJoint2D[] ajs = currentHook.GetComponents<AnchoredJoint2D>();
-			foreach (AnchoredJoint2D item in ajs)
+			AnchoredJoint2D[] joints = currentHook.GetComponents<AnchoredJoint2D>();
+			foreach (AnchoredJoint2D item in joints)
 			{
 				item.connectedBody = null;
 			}
-			currentHook.GetComponent<HookTriggerScript>().SetActionCercle(false);
-			currentHook.GetComponent<HookTriggerScript>().DettachingToHook(instance);
+			currentHook.GetComponent<HookTriggerScript>().SetActionCircle(false);
+			currentHook.GetComponent<HookTriggerScript>().DetachingFromHook(instance);
 			currentHook.GetComponent<SpriteRenderer>().sprite = deactivehookSprite;
 			playerSpriteRenderer.sprite = playerBallSprite;
 			currentHook = null;
@@ -488,8 +488,8 @@ public class Player : MonoBehaviour, PlayData
 				// Releases the rope on the held hook before a new one is chosen.
 				if (currentHook != null)
 				{
-					AnchoredJoint2D[] ajs = currentHook.GetComponents<AnchoredJoint2D>();
-					foreach (AnchoredJoint2D item in ajs)
+					AnchoredJoint2D[] joints = currentHook.GetComponents<AnchoredJoint2D>();
+					foreach (AnchoredJoint2D item in joints)
 					{
 						item.connectedBody = null;
 					}
@@ -501,7 +501,7 @@ public class Player : MonoBehaviour, PlayData
 			}
 			if (Input.GetMouseButtonUp(0))
 			{
-				dettachingToHook();
+				DetachingFromHook();
 				if (cScript.guide1 != null)
 				{
 					if (cScript.guide1.activeInHierarchy)
@@ -516,8 +516,8 @@ public class Player : MonoBehaviour, PlayData
 				line.SetPosition(0, transform.position);
 				line.SetPosition(1, currentHook.transform.position);
 				playerMovieData.c = currentHook.transform.position;
-				Vector3 vector3 = currentHook.transform.position - transform.position;
-				if (vector3.x < 0)
+				Vector3 toHook = currentHook.transform.position - transform.position;
+				if (toHook.x < 0)
 				{
 					if (playerSpriteRenderer.sprite != playerFinishRight)
 					{
@@ -534,8 +534,8 @@ public class Player : MonoBehaviour, PlayData
 						}
 					}
 				}
-				vector3.Normalize();
-				float angle = Mathf.Atan2(vector3.y, vector3.x) * Mathf.Rad2Deg;
+				toHook.Normalize();
+				float angle = Mathf.Atan2(toHook.y, toHook.x) * Mathf.Rad2Deg;
 				transform.rotation = Quaternion.Euler(0, 0, angle - 90);
 				// Each 150-pixel horizontal drag while hanging adds 5 units/s that way, only while
 				// horizontal speed is in -3..5 for a right drag or -5..3 for a left drag.
@@ -592,9 +592,9 @@ public class Player : MonoBehaviour, PlayData
 			}
 			else if (transform.position.y > 22)
 			{
-				Vector3 tem = transform.position;
-				tem.y = 22;
-				transform.position = tem;
+				Vector3 position = transform.position;
+				position.y = 22;
+				transform.position = position;
 			}
 		}
 		else
@@ -613,14 +613,14 @@ public class Player : MonoBehaviour, PlayData
 		if (m_pull > 0)
 		{
 			m_pull--;
-			Vector3 tt = transform.position;
-			tt.z = 0;
-			Vector3 m_l = tt - currentHook.transform.position;
-			Vector3 temLength = m_l;
-			m_l.Normalize();
+			Vector3 position = transform.position;
+			position.z = 0;
+			Vector3 direction = position - currentHook.transform.position;
+			Vector3 temLength = direction;
+			direction.Normalize();
 			if (temLength.magnitude > 1)
 			{
-				temLength = temLength - m_l * .1f + currentHook.transform.position;
+				temLength = temLength - direction * .1f + currentHook.transform.position;
 				transform.position = temLength;
 			}
 		}
@@ -638,15 +638,15 @@ public class Player : MonoBehaviour, PlayData
 					cScript.JdTextUpdata(transform);
 					PlayerMovieData playerMovieData = actionTimeRec[movieTimeCur];
 					transform.position = playerMovieData.p / 100;
-					Vector3 _currentHook = playerMovieData.c / 100;
+					Vector3 hookPoint = playerMovieData.c / 100;
 					transform.rotation = new Quaternion(playerMovieData.a.x / 100, playerMovieData.a.y / 100, playerMovieData.a.z / 100, playerMovieData.a.w / 100);
 					movieTimeCur++;
 					// A hook point of (0,0) means the ball was not hanging in that frame.
-					if (_currentHook.x != 0 || _currentHook.y != 0)
+					if (hookPoint.x != 0 || hookPoint.y != 0)
 					{
 						line.enabled = true;
 						line.SetPosition(0, transform.position);
-						line.SetPosition(1, _currentHook);
+						line.SetPosition(1, hookPoint);
 						if (movieTimeCur < actionTimeRec.Count)
 						{
 							// Facing follows the direction of x movement to the next frame; equal
@@ -766,12 +766,12 @@ public class Player : MonoBehaviour, PlayData
 		}
 		actionRecString = JsonUtility.ToJson(data);
 
-		float tt = GameController.GetGameController().LevelCurStarsNumber;
-		float haha = GameController.GetGameController().LevelStarsNumber;
+		float picked = GameController.GetGameController().LevelCurStarsNumber;
+		float total = GameController.GetGameController().LevelStarsNumber;
 		// Star ratio as a percentage, e.g. 3 of 4 stars gives 75; a level with no stars counts as
 		// 100.
-		haha = haha == 0 ? 1 : tt / haha;
-		int starNum = (int)(haha * 100);
+		float share = total == 0 ? 1 : picked / total;
+		int starNum = (int)(share * 100);
 
 		// Scene names holding "s" are secret levels keyed "s" + SecretCurLevel, and numeric names
 		// under 200 use CurLevel. Higher ones are races keyed 199 + RaceLevel, so RaceLevel 1 is
@@ -864,10 +864,10 @@ public class Player : MonoBehaviour, PlayData
             actionRecString = JsonUtility.ToJson(data);
 
 
-            float tt = GameController.GetGameController().LevelCurStarsNumber;
-            float haha = GameController.GetGameController().LevelStarsNumber;
-            haha = haha == 0 ? 1 : tt / haha;
-            int starNum = (int)(haha * 100);
+            float picked = GameController.GetGameController().LevelCurStarsNumber;
+            float total = GameController.GetGameController().LevelStarsNumber;
+            float share = total == 0 ? 1 : picked / total;
+            int starNum = (int)(share * 100);
             if (SceneManager.GetActiveScene().name.Contains("s"))
             {
                 UrlController.instance.UploadGameMove("Game", "WinTime",
@@ -948,7 +948,7 @@ public class Player : MonoBehaviour, PlayData
 	}
 	public void MovieMouseButtonUp()
 	{
-		dettachingToHook();
+		DetachingFromHook();
 	}
 	void MovieGameUpdate()
 	{
@@ -958,9 +958,9 @@ public class Player : MonoBehaviour, PlayData
 			{
 				line.SetPosition(0, transform.position);
 				line.SetPosition(1, currentHook.transform.position);
-				Vector3 vector3 = currentHook.transform.position - transform.position;
+				Vector3 toHook = currentHook.transform.position - transform.position;
 
-				if (vector3.x < 0)
+				if (toHook.x < 0)
 				{
 					if (playerSpriteRenderer.sprite != playerFinishRight)
 					{
@@ -977,8 +977,8 @@ public class Player : MonoBehaviour, PlayData
 						}
 					}
 				}
-				vector3.Normalize();
-				float angle = Mathf.Atan2(vector3.y, vector3.x) * Mathf.Rad2Deg;
+				toHook.Normalize();
+				float angle = Mathf.Atan2(toHook.y, toHook.x) * Mathf.Rad2Deg;
 				transform.rotation = Quaternion.Euler(0, 0, angle - 90);
 			}
 			else
@@ -1004,21 +1004,21 @@ public class Player : MonoBehaviour, PlayData
 	/// </summary>
 	private int movieTimeCur = 1;
 	/// <summary>
-	/// Splits str at each occurrence of tagert, dropping only one character past each match, so
-	/// tagert should be one character. "a,b,,c" with "," gives a, b, empty, c. Null or empty input
+	/// Splits str at each occurrence of separator, dropping only one character past each match, so
+	/// separator should be one character. "a,b,,c" with "," gives a, b, empty, c. Null or empty input
 	/// gives an empty list.
 	/// </summary>
-	public List<string> getStrListWithChar(string str, string tagert)
+	public List<string> getStrListWithChar(string str, string separator)
 	{
 		List<string> list = new List<string>();
 		if (str != null && !str.Equals(string.Empty))
 		{
-			int StartIndexOfTag = str.IndexOf(tagert);
+			int StartIndexOfTag = str.IndexOf(separator);
 			while (StartIndexOfTag != -1)
 			{
 				list.Add(str.Substring(0, StartIndexOfTag));
 				str = str.Substring(StartIndexOfTag + 1, str.Length - StartIndexOfTag - 1);
-				StartIndexOfTag = str.IndexOf(tagert);
+				StartIndexOfTag = str.IndexOf(separator);
 			}
 			list.Add(str);
 		}

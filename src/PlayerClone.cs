@@ -51,10 +51,10 @@ using UnityEngine.SceneManagement;
 				curSkin--;	
 			}
 		}
-		var sa = Resources.Load<UnityEngine.U2D.SpriteAtlas>("play");
-		playerBallSprite = sa.GetSprite(string.Format("Ball{0}",curSkin));
-		playerFinishLift = sa.GetSprite(string.Format("character{0}01",curSkin));
-		playerFinishRight = sa.GetSprite(string.Format("character{0}03", curSkin));
+		var atlas = Resources.Load<UnityEngine.U2D.SpriteAtlas>("play");
+		playerBallSprite = atlas.GetSprite(string.Format("Ball{0}",curSkin));
+		playerFinishLift = atlas.GetSprite(string.Format("character{0}01",curSkin));
+		playerFinishRight = atlas.GetSprite(string.Format("character{0}03", curSkin));
 		trail = GetComponent<TrailRenderer>();
 		// trailColor is indexed by skin minus one, so SkinNumber must not exceed its nine entries.
 		// The alpha is edited in place on the array element, giving a half-transparent start that
@@ -74,10 +74,10 @@ using UnityEngine.SceneManagement;
 		Color color = Color.white;
 		color.a = 100f/255f;
 		playerSpriteRenderer.color = color;
-		// Hidden at scale zero until ActiomOver shows it half a second later.
+		// Hidden at scale zero until ActionOver shows it half a second later.
 		transform.localScale = Vector3.zero;
 		
-		Invoke("ActiomOver",0.5f);
+		Invoke("ActionOver",0.5f);
 		var path = string.Format("{0}-{1}.json",SceneManager.GetActiveScene().name,number);
 		
 		PlayerMovieDataList data = UserData.GetManager().GetRecJson(path);
@@ -89,7 +89,7 @@ using UnityEngine.SceneManagement;
 		}
 		cScript = FindObjectOfType<CanvasScript>();
 	}
-	void ActiomOver(){
+	void ActionOver(){
 		transform.localScale = Vector3.one*0.2f;
 		m_iseffect = true;
 	}
@@ -108,13 +108,13 @@ using UnityEngine.SceneManagement;
 		// Recorded positions, anchors and rotation are stored times 100, e.g. p.x 250 becomes 2.5
 		// world units.
 		transform.parent.position = data.p/100;
-		Vector3 linep = data.c/100;
+		Vector3 hookPoint = data.c/100;
 		transform.rotation = new Quaternion(data.a.x/100,data.a.y/100,data.a.z/100,data.a.w/100);
 		//设置其他玩家
-		if (linep.x != 0 || linep.y != 0){
+		if (hookPoint.x != 0 || hookPoint.y != 0){
 			line.enabled=true;
 			line.SetPosition(0,transform.position);
-			line.SetPosition(1,linep);
+			line.SetPosition(1,hookPoint);
 			if(actionTimeRec[movieTimeCur].p.x<actionTimeRec[movieTimeCur-1].p.x && playerSpriteRenderer.sprite!=playerFinishRight){
 				playerSpriteRenderer.sprite = playerFinishRight;
 			}else if(actionTimeRec[movieTimeCur].p.x>actionTimeRec[movieTimeCur-1].p.x && playerSpriteRenderer.sprite!=playerFinishLift){

@@ -37,10 +37,10 @@ public class PlayerReplay :MonoBehaviour {
 	{
 		// Only skins 1 and 2 are used here, within the five trail colours.
 		int curSkin = UnityEngine.Random.Range(0,2)+1;
-		var sa = Resources.Load<UnityEngine.U2D.SpriteAtlas>("play");
-		playerBallSprite = sa.GetSprite(string.Format("Ball{0}",curSkin));
-		playerFinishLift = sa.GetSprite(string.Format("character{0}01",curSkin));
-		playerFinishRight = sa.GetSprite(string.Format("character{0}03", curSkin));
+		var atlas = Resources.Load<UnityEngine.U2D.SpriteAtlas>("play");
+		playerBallSprite = atlas.GetSprite(string.Format("Ball{0}",curSkin));
+		playerFinishLift = atlas.GetSprite(string.Format("character{0}01",curSkin));
+		playerFinishRight = atlas.GetSprite(string.Format("character{0}03", curSkin));
 		trail = GetComponent<TrailRenderer>();
 		trailColor[curSkin-1].a = 0.5f;
 		trail.startColor = trailColor[curSkin-1];
@@ -56,13 +56,13 @@ public class PlayerReplay :MonoBehaviour {
 		color.a = 150f/255f;
 		playerSpriteRenderer.color = color;
 		transform.localScale = Vector3.zero;
-		// Replaces the prefab reference with a scene copy, which ActiomOver then hides.
+		// Replaces the prefab reference with a scene copy, which ActionOver then hides.
 		m_bolleffect = Instantiate(m_bolleffect);
 		m_bolleffect.transform.position = transform.position;
 		m_bolleffect.transform.Find("man").GetComponent<SpriteRenderer>().sprite = playerFinishLift;
 		m_bolleffect.transform.Find("ball").GetComponent<SpriteRenderer>().sprite = playerBallSprite;
 		
-		Invoke("ActiomOver",0.5f);
+		Invoke("ActionOver",0.5f);
 		
 		int index = ++replayIndex;
 		//获得播放的数据
@@ -80,7 +80,7 @@ public class PlayerReplay :MonoBehaviour {
 			Debug.Log(data.d.Length);
 		});		
 	}
-	void ActiomOver(){
+	void ActionOver(){
 		transform.localScale = Vector3.one*0.2f;
 		m_bolleffect.SetActive(false);
 		m_iseffect = true;
@@ -98,14 +98,14 @@ public class PlayerReplay :MonoBehaviour {
 		PlayerMovieData data = actionTimeRec[movieTimeCur];
 		// Values are stored times 100, e.g. 250 becomes 2.5.
 		transform.parent.position = data.p/100;
-		Vector3 linep = data.c/100;
+		Vector3 hookPoint = data.c/100;
 		transform.rotation = new Quaternion(data.a.x/100,data.a.y/100,data.a.z/100,data.a.w/100);
 		//设置其他玩家
 		
-		if (linep.x != 0 || linep.y != 0){
+		if (hookPoint.x != 0 || hookPoint.y != 0){
 			line.enabled=true;
 			line.SetPosition(0,transform.position);
-			line.SetPosition(1,linep);
+			line.SetPosition(1,hookPoint);
 			if(actionTimeRec[movieTimeCur].p.x<actionTimeRec[movieTimeCur-1].p.x && playerSpriteRenderer.sprite!=playerFinishRight){
 				playerSpriteRenderer.sprite = playerFinishRight;
 			}else if(actionTimeRec[movieTimeCur].p.x>actionTimeRec[movieTimeCur-1].p.x && playerSpriteRenderer.sprite!=playerFinishLift){

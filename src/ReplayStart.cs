@@ -9,7 +9,7 @@ public class ReplayStart : MonoBehaviour {
 	public float timespilt = 3f;
 	// Use this for initialization
 	void Start () {
-		Invoke("CreaPlayReplay", 0.5f);
+		Invoke("CreatePlayerReplay", 0.5f);
 	}
 	
 	// Update is called once per frame
@@ -17,11 +17,11 @@ public class ReplayStart : MonoBehaviour {
 		
 	}
 
-	void CreaPlayReplay(){
+	void CreatePlayerReplay(){
 		var player = Instantiate (Resources.Load<GameObject>("Prefab/PlayerReplay"));
 		player.transform.position = transform.position;
 		player.transform.localScale = Vector3.one;
 		// Re-invoking itself keeps the spawn loop going until this object is destroyed.
-		Invoke("CreaPlayReplay", timespilt);
+		Invoke("CreatePlayerReplay", timespilt);
 	}
 }

@@ -157,7 +157,7 @@ public static class Scenes
             Art(hook, "hook");
             hook.AddComponent<SpringJoint2D>();
             hook.AddComponent<HookTriggerScript>();
-            Art(Obj("cercle", hook.transform, active: false));
+            Art(Obj("circle", hook.transform, active: false));
         }
         foreach (var x in isRace ? new float[0] : new[] { 7f, 19f, 31f }) // a race's canvas counts no stars
         {

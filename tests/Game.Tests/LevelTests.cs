@@ -102,7 +102,7 @@ public class LevelTests : Harness
         Frames(1);
         Run("down");
         Assert.Equal("hookActive", SpriteOf("hook2"));
-        Assert.True(Shown("hook2/cercle"));
+        Assert.True(Shown("hook2/circle"));
         Assert.Equal("hook", SpriteOf("hook1"));
     }
 
