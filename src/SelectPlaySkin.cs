@@ -13,7 +13,7 @@ public class SelectPlaySkin : MonoBehaviour
 	GameObject clone;
 	UnityEngine.U2D.SpriteAtlas spriteAtlas;
 	GameObject oldSelectClone;
-	GameObject guang;
+	GameObject glow;
 	GameObject playCamera;
 	GameObject oldSelectBGClone;
 	int oldBGSelect;
@@ -23,17 +23,17 @@ public class SelectPlaySkin : MonoBehaviour
 	/// 6 stands for no pending unlock at first; every unlock path overwrites it with the chosen
 	/// skin before using it.
 	/// </summary>
-	int videoSkinType = 6;//首次绝对不会广告解锁
+	int pendingSkin = 6;//首次绝对不会广告解锁
 	void Start() {
 		transform.GetComponent<Canvas>().worldCamera = Camera.main;
 		lockText = transform.Find("tiaojian").GetComponent<Text>();		
 		playCamera = Instantiate(Resources.Load<GameObject>("Prefab/PlayCamera"));
 		playCamera.transform.localScale = Vector3.one;
 		playCamera.transform.position = new Vector3(0,1,-10);
-		guang = playCamera.transform.Find("genghuan").gameObject;
+		glow = playCamera.transform.Find("genghuan").gameObject;
 		
 		spriteAtlas = Resources.Load<UnityEngine.U2D.SpriteAtlas>("palySelet");
-		LevelUnLock();
+		CoinUnLock();
 		VideoUnLock();
 		BGUnLock();
 		// The condition code's ten-thousands digit is the unlock kind: 4 coins, 3 video, 2 invite.
@@ -47,7 +47,7 @@ public class SelectPlaySkin : MonoBehaviour
 	/// Page 0 holds only coin skins (kind 4), so the invite branch below is never reached from this
 	/// loop.
 	/// </summary>
-	void LevelUnLock(){
+	void CoinUnLock(){
 		grid = transform.Find("SnapScrollRect/0/grid").gameObject;
 		clone = transform.Find("SnapScrollRect/0/clone").gameObject;
 		var skinLock = Prefs.GetSkinLock();
@@ -208,7 +208,7 @@ public class SelectPlaySkin : MonoBehaviour
 		SelectPlayShow(type);
 		lockText.text = Prefs.SkinLockText[type];
 		// Reads the lock table fetched before SelectPlayShow, so a skin just unlocked there is not
-		// seen here; VideoSkinLock sets CurSkin itself.
+		// seen here; UnlockSkin sets CurSkin itself.
 		if(skinLock[type] == 1){
 			Prefs.CurSkin = type ;
 		}
@@ -235,12 +235,12 @@ public class SelectPlaySkin : MonoBehaviour
 		oldBGSelect = type;
 		SelectBGSkinShow(type);
 		
-		// Tapping a locked coin background tries to buy it at once. On success VideoBGSkinLock
+		// Tapping a locked coin background tries to buy it at once. On success UnlockBGSkin
 		// marks it owned and current.
 		if(skinLock[type] == 0 &&Prefs.BGSkinLockCondition[type]/10000 == 4){
 			if(CurrencyController.DebitGold(Prefs.BGSkinLockCondition[type]%40000)){
-				videoSkinType = type;
-				VideoBGSkinLock();//成功
+				pendingSkin = type;
+				UnlockBGSkin();//成功
 				UrlController.instance.UploadGameMove("Menu","LockSkinGold",new Dictionary<string, object>{{"Skin",type}},null);
 			}else{
 				Toast.instance.ShowMessage("lack of coins!",1.5f);
@@ -257,31 +257,30 @@ public class SelectPlaySkin : MonoBehaviour
 	/// </summary>
 	void SelectPlayShow(int type){
 		if(character != null)Destroy(character);
-		string path = string.Empty;
-		path = string.Format("play/character{0}01",type);
-		var object1 = Resources.Load<GameObject>(path);
-		character = Instantiate(object1);
+		string path = string.Format("play/character{0}01",type);
+		var prefab = Resources.Load<GameObject>(path);
+		character = Instantiate(prefab);
 		character.transform.SetParent(playCamera.transform);
 		character.SetActive(true);
 		character.transform.localScale = Vector3.one;
 		character.transform.localPosition = new Vector3(0.53f,4.6f,15);
 		//显示光
-		var guangObj = Instantiate(guang);
-		guangObj.SetActive(true);
-		guangObj.transform.SetParent(guang.transform.parent);
-		guangObj.transform.localPosition = guang.transform.localPosition;
-		guangObj.transform.localScale = guang.transform.localScale;
-		Destroy(guangObj,2);
+		var glowObj = Instantiate(glow);
+		glowObj.SetActive(true);
+		glowObj.transform.SetParent(glow.transform.parent);
+		glowObj.transform.localPosition = glow.transform.localPosition;
+		glowObj.transform.localScale = glow.transform.localScale;
+		Destroy(glowObj,2);
 		//解锁 token  视频
 		if(Prefs.GetSkinLock()[type] == 0 &&Prefs.SkinLockCondition[type]/10000 == 3){
-			videoSkinType = type;
-			System.Action action = VideoSkinLock;
-			EventManger.fireOut("VideoAdShowUnlock", new object[]{action});
+			pendingSkin = type;
+			System.Action action = UnlockSkin;
+			EventManger.fireOut("VideoAdShowUnlock", action);
 			UrlController.instance.UploadGameMove("Menu","LockSkinVideo",new Dictionary<string, object>{{"Skin",path}},null);
 		}else if(Prefs.GetSkinLock()[type] == 0 &&Prefs.SkinLockCondition[type]/10000 == 4){
 			if(CurrencyController.DebitGold(Prefs.SkinLockCondition[type]%40000)){
-				videoSkinType = type;
-				VideoSkinLock();//成功
+				pendingSkin = type;
+				UnlockSkin();//成功
 				UrlController.instance.UploadGameMove("Menu","LockSkinGold",new Dictionary<string, object>{{"Skin",path}},null);
 			}else{
 				Toast.instance.ShowMessage("lack of coins!",1.5f);
@@ -290,19 +289,19 @@ public class SelectPlaySkin : MonoBehaviour
 		
 	}
 	/// <summary>
-	/// Marks videoSkinType unlocked and current, and styles oldSelectClone, which must still be
+	/// Marks pendingSkin unlocked and current, and styles oldSelectClone, which must still be
 	/// that skin's cell.
 	/// </summary>
-	void VideoSkinLock(){
-		Prefs.SetSkinLock(videoSkinType);
-		Prefs.CurSkin = videoSkinType;
+	void UnlockSkin(){
+		Prefs.SetSkinLock(pendingSkin);
+		Prefs.CurSkin = pendingSkin;
 		oldSelectClone.GetComponent<Image>().sprite = spriteAtlas.GetSprite("frameSelect");
 		oldSelectClone.transform.Find("select").gameObject.SetActive(true);
 		oldSelectClone.transform.Find("unLock").gameObject.SetActive(false);
 	}
-	void VideoBGSkinLock(){
-		Prefs.SetBGSkinLock(videoSkinType);
-		Prefs.CurBGSkin = videoSkinType;
+	void UnlockBGSkin(){
+		Prefs.SetBGSkinLock(pendingSkin);
+		Prefs.CurBGSkin = pendingSkin;
 		oldSelectBGClone.GetComponent<Image>().sprite = spriteAtlas.GetSprite("frameSelect");
 		oldSelectBGClone.transform.Find("select").gameObject.SetActive(true);
 		oldSelectBGClone.transform.Find("unLock").gameObject.SetActive(false);
@@ -314,7 +313,7 @@ public class SelectPlaySkin : MonoBehaviour
 		transform.Find("bg/bg3").GetComponent<Image>().sprite = Resources.Load<Sprite>(string.Format("Bg/bg{0}_{1}_{2}", type,0,3));
 	}
 	void SetGuang(){
-		guang.SetActive(false);
+		glow.SetActive(false);
 	}
 	/// <summary>
 	/// Runs the caller's callback before tearing down the menu and its preview camera.
