@@ -11,8 +11,8 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public class CanvasRecaScript : CanvasScript
 {
-    GameObject playJdClone;
-    SpriteAtlas palySeletAtlas;
+    GameObject markerTemplate;
+    SpriteAtlas playSelectAtlas;
     /// <summary>
     /// One finisher's entry. isPlay marks the local player and icon is the skin number used for its
     /// rankicon sprite.
@@ -27,11 +27,11 @@ public class CanvasRecaScript : CanvasScript
     public AudioClip win;
     public AudioClip biu;
     private float newTime;
-    private Dictionary<Transform, GameObject> playJdDic = new Dictionary<Transform, GameObject>();
+    private Dictionary<Transform, GameObject> markers = new Dictionary<Transform, GameObject>();
     void Start()
     {
         spriteAtlas = Resources.Load<SpriteAtlas>("play");
-        palySeletAtlas = Resources.Load<SpriteAtlas>("palySelet");
+        playSelectAtlas = Resources.Load<SpriteAtlas>("palySelet");
         transform.position = Vector3.up * 100;
         activeLvl = Prefs.RaceLevel;
         // Music and effects share the first camera's AudioSource. PlayOneShot layers sounds over
@@ -48,8 +48,8 @@ public class CanvasRecaScript : CanvasScript
         else
             guide1.SetActive(false);
 
-        jdImage = transform.Find("Level/jd").GetComponent<Image>();
-        playJdClone = transform.Find("Level/jd/playJd").gameObject;
+        progressImage = transform.Find("Level/jd").GetComponent<Image>();
+        markerTemplate = transform.Find("Level/jd/playJd").gameObject;
         if (GameController.GetGameController().isMovie)
         {
             transform.Find("Level").gameObject.SetActive(false);
@@ -61,47 +61,47 @@ public class CanvasRecaScript : CanvasScript
         clickGameObgect.SetActive(false);
         playStartX = Player.instance.transform.position.x;
         // Progress runs from the player's starting x to the x of the object tagged Finish.
-        playStartend = GameObject.FindGameObjectWithTag("Finish").transform.position.x;
+        playEndX = GameObject.FindGameObjectWithTag("Finish").transform.position.x;
     }
-    public override void PlayRaceScound()
+    public override void PlayRaceSound()
     {
         audioSource.PlayOneShot(biu);
     }
-    public override void JdTextUpdata(Transform _trans)
+    public override void ProgressUpdate(Transform _trans)
     {
         // This is the fraction of the course covered and is not clamped. With start 0, finish 200
         // and x 50 it is 0.25, and it passes 1 beyond the finish.
-        float jdNum = (_trans.position.x - playStartX) / (playStartend - playStartX);
+        float progress = (_trans.position.x - playStartX) / (playEndX - playStartX);
         if (Player.instance.transform == _trans)
-            jdImage.fillAmount = jdNum;
+            progressImage.fillAmount = progress;
         // Each racer transform gets one marker, made on its first update. The player's marker goes
         // under me and uses the jdtYou sprite.
-        if (!playJdDic.ContainsKey(_trans))
+        if (!markers.ContainsKey(_trans))
         {
-            GameObject curPlayJd = Instantiate(playJdClone);
+            GameObject marker = Instantiate(markerTemplate);
             if (Player.instance.transform == _trans)
             {
-                curPlayJd.transform.SetParent(transform.Find("Level/jd/me"));
-                curPlayJd.GetComponent<Image>().sprite = this.spriteAtlas.GetSprite("jdtYou");
+                marker.transform.SetParent(transform.Find("Level/jd/me"));
+                marker.GetComponent<Image>().sprite = this.spriteAtlas.GetSprite("jdtYou");
             }
             else
-                curPlayJd.transform.SetParent(transform.Find("Level/jd/you"));
+                marker.transform.SetParent(transform.Find("Level/jd/you"));
             // With a 320-unit bar, 0.25 puts the marker 80 units in.
-            curPlayJd.transform.localPosition = Vector3.right * 320 * jdNum;
-            curPlayJd.transform.localScale = Vector3.one;
-            curPlayJd.SetActive(true);
-            playJdDic.Add(_trans, curPlayJd);
+            marker.transform.localPosition = Vector3.right * 320 * progress;
+            marker.transform.localScale = Vector3.one;
+            marker.SetActive(true);
+            markers.Add(_trans, marker);
         }
         else
-            playJdDic[_trans].transform.localPosition = Vector3.right * 320 * jdNum;
+            markers[_trans].transform.localPosition = Vector3.right * 320 * progress;
 
     }
 
 
 
     /// <summary>
-    /// Calls arrive in finishing order, which becomes the rank. time is whatever TimeUpdata last
-    /// set, so TimeUpdata must run first.
+    /// Calls arrive in finishing order, which becomes the rank. time is whatever TimeUpdate last
+    /// set, so TimeUpdate must run first.
     /// </summary>
     public override void RaceEnd(PlayData play)
     {
@@ -111,11 +111,11 @@ public class CanvasRecaScript : CanvasScript
         rankData.isPlay = play.GetIsPlay();
         rankDatas.Add(rankData);
     }
-    public override void TimeUpdata(float time)
+    public override void TimeUpdate(float time)
     {
         newTime = time;
     }
-    public override void VedioAD()
+    public override void VideoAD()
     {
         // Half the time the interstitial shows now (type 2). Otherwise type 1 defers it to
         // NextLevel.
@@ -161,19 +161,19 @@ public class CanvasRecaScript : CanvasScript
 
         audioSource.PlayOneShot(win);
         levelCompleteGO.SetActive(true);
-        Invoke("VedioAD", 0.1f);
+        Invoke("VideoAD", 0.1f);
         if (Prefs.RemoveAd == 1)
         {
             levelCompleteGO.transform.Find("Ad").gameObject.SetActive(true);
         }
-        GameObject clickObj = levelCompleteGO.transform.Find("rank/clone").gameObject;
-        GameObject clickMe = levelCompleteGO.transform.Find("rank/cloneMe").gameObject;
+        GameObject rowTemplate = levelCompleteGO.transform.Find("rank/clone").gameObject;
+        GameObject playerRowTemplate = levelCompleteGO.transform.Find("rank/cloneMe").gameObject;
         Transform gridTrans = levelCompleteGO.transform.Find("rank/grid");
         bool addPlay = false;
-        int cloneCoun = 0;
+        int rowCount = 0;
         // This always ends with five rows. The first four finishers are always shown. The fifth
         // slot goes to the player if they placed lower, otherwise to the next finisher.
-        while (cloneCoun < 5)
+        while (rowCount < 5)
         {
             for (int j = 0; j < rankDatas.Count; j++)
             {
@@ -190,12 +190,12 @@ public class CanvasRecaScript : CanvasScript
                     if (rankDatas[j].isPlay)
                     {
                         addPlay = true;
-                        addObj = Instantiate(clickMe);
+                        addObj = Instantiate(playerRowTemplate);
                         // The gold is the reward of the finishing place, as the row's label shows.
                         goldReward = Prefs.RaceReward[j];
                     }
                     else
-                        addObj = Instantiate(clickObj);
+                        addObj = Instantiate(rowTemplate);
                     addObj.SetActive(true);
                     addObj.transform.SetParent(gridTrans);
                     addObj.transform.localPosition = Vector3.zero;
@@ -203,41 +203,41 @@ public class CanvasRecaScript : CanvasScript
                     addObj.transform.Find("rankiText").GetComponent<Text>().text = (j + 1).ToString();
                     // Places 1 to 3 use the medal sprites race7 to race9.
                     if (j <= 2)
-                        addObj.transform.Find("rankimage").GetComponent<Image>().sprite = palySeletAtlas.GetSprite("race" + (7 + j));
+                        addObj.transform.Find("rankimage").GetComponent<Image>().sprite = playSelectAtlas.GetSprite("race" + (7 + j));
                     else
                         addObj.transform.Find("rankimage").gameObject.SetActive(false);
                     string name = "rankicon" + rankDatas[j].icon;
-                    addObj.transform.Find("icon").GetComponent<Image>().sprite = palySeletAtlas.GetSprite(name);
+                    addObj.transform.Find("icon").GetComponent<Image>().sprite = playSelectAtlas.GetSprite(name);
                     // Whole seconds, then hundredths without zero padding, so 12.345 shows 12:34
                     // and 12.05 shows 12:5.
                     addObj.transform.Find("time").GetComponent<Text>().text = string.Format("{0}:{1}", (int)(rankDatas[j].time * 100 / 100), (int)(rankDatas[j].time * 100 % 100));
                     addObj.transform.Find("reward").GetComponent<Text>().text = Prefs.RaceReward[j].ToString();
-                    cloneCoun++;
-                    if (cloneCoun >= 5)
+                    rowCount++;
+                    if (rowCount >= 5)
                         break;
                 }
             }
             // The remaining rows are filled with invented racers. rankDatas must not be empty.
-            for (int j = cloneCoun; j < 5; j++)
+            for (int j = rowCount; j < 5; j++)
             {
-                GameObject addObj = Instantiate(clickObj);
+                GameObject addObj = Instantiate(rowTemplate);
                 addObj.SetActive(true);
                 addObj.transform.SetParent(gridTrans);
                 addObj.transform.localPosition = Vector3.zero;
                 addObj.transform.localScale = Vector3.one;
-                addObj.transform.Find("rankiText").GetComponent<Text>().text = (cloneCoun + 1).ToString();
+                addObj.transform.Find("rankiText").GetComponent<Text>().text = (rowCount + 1).ToString();
                 if (j <= 2)
-                    addObj.transform.Find("rankimage").GetComponent<Image>().sprite = palySeletAtlas.GetSprite("race" + (7 + j));
+                    addObj.transform.Find("rankimage").GetComponent<Image>().sprite = playSelectAtlas.GetSprite("race" + (7 + j));
                 else
                     addObj.transform.Find("rankimage").gameObject.SetActive(false);
                 string name = "rankicon" + UnityEngine.Random.Range(1, 10);
-                addObj.transform.Find("icon").GetComponent<Image>().sprite = palySeletAtlas.GetSprite(name);
+                addObj.transform.Find("icon").GetComponent<Image>().sprite = playSelectAtlas.GetSprite(name);
                 // Each is j seconds plus up to 0.99 behind the last real finisher. After 30.5 with
                 // j = 3 this gives 33.5 to 34.49.
-                float newTime = rankDatas[rankDatas.Count - 1].time + j + UnityEngine.Random.Range(0, 100) / 100.0f;
-                addObj.transform.Find("time").GetComponent<Text>().text = string.Format("{0}:{1}", (int)(newTime * 100 / 100), (int)(newTime * 100 % 100));
-                addObj.transform.Find("reward").GetComponent<Text>().text = Prefs.RaceReward[cloneCoun].ToString();
-                cloneCoun++;
+                float rowTime = rankDatas[rankDatas.Count - 1].time + j + UnityEngine.Random.Range(0, 100) / 100.0f;
+                addObj.transform.Find("time").GetComponent<Text>().text = string.Format("{0}:{1}", (int)(rowTime * 100 / 100), (int)(rowTime * 100 % 100));
+                addObj.transform.Find("reward").GetComponent<Text>().text = Prefs.RaceReward[rowCount].ToString();
+                rowCount++;
             }
         }
 
@@ -264,7 +264,7 @@ public class CanvasRecaScript : CanvasScript
 
     public void NextLevel()
     {
-        // Shows the interstitial that VedioAD deferred.
+        // Shows the interstitial that VideoAD deferred.
         if (typeADShow == 1)
             EventManger.fireOut("InterstitialAdShow");
         Prefs.RaceLevel = Prefs.PassRaceLevel;
@@ -276,7 +276,7 @@ public class CanvasRecaScript : CanvasScript
 
     public void VideoGoldDouble()
     {
-        Action action = new Action(VideoGoldDoubleClick);
+        Action action = VideoGoldDoubleClick;
         EventManger.fireOut("VideoAdShowUnlock", action);
         UrlController.instance.UploadGameMove("Game", "VideoGoldDouble", new Dictionary<string, object> { { "level", Prefs.RaceLevel + 199 } });
     }

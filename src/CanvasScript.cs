@@ -15,7 +15,7 @@ public class CanvasScript : MonoBehaviour {
 
     protected Text starsNumText, timeText;
 
-    protected Image jdImage;
+    protected Image progressImage;
 
     protected AudioSource audioSourceMusic;
 
@@ -39,7 +39,7 @@ public class CanvasScript : MonoBehaviour {
 
     protected SpriteAtlas spriteAtlas;
 
-    protected float playStartX, playStartend;
+    protected float playStartX, playEndX;
 
     protected int typeADShow = 0;
 
@@ -51,7 +51,7 @@ public class CanvasScript : MonoBehaviour {
     /// Empty hooks that subclasses override for race scenes.
     /// </summary>
     public virtual void RaceEnd(PlayData play) { }
-    public virtual void PlayRaceScound() { }
+    public virtual void PlayRaceSound() { }
 
     private void Awake()
     {
@@ -109,11 +109,11 @@ public class CanvasScript : MonoBehaviour {
                 }
 
                 starsNumText = transform.Find("Level/starsNum/Text").GetComponent<Text>();
-                jdImage = transform.Find("Level/jd").GetComponent<Image>();
+                progressImage = transform.Find("Level/jd").GetComponent<Image>();
                 
                 timeText = transform.Find("Movie/time").GetComponent<Text>();
 
-                Invoke("StarsNumUpdata", 1f);
+                Invoke("StarsNumUpdate", 1f);
 
                 if (GameController.GetGameController().isMovie)
                 {
@@ -130,7 +130,7 @@ public class CanvasScript : MonoBehaviour {
                 playStartX = Player.instance.transform.position.x;
                 // Start requires a Player instance and an object tagged Finish in every playable
                 // scene.
-                playStartend = GameObject.FindGameObjectWithTag("Finish").transform.position.x;
+                playEndX = GameObject.FindGameObjectWithTag("Finish").transform.position.x;
             }
         }
 
@@ -144,30 +144,30 @@ public class CanvasScript : MonoBehaviour {
         // Screen pixels have their origin at the bottom-left and the canvas child at its centre;
         // on a 1080x1920 screen a tap at (540,960) maps to (0,0).
         clickGameObgect.transform.localPosition = vector3- new Vector3(Screen.width/2, Screen.height/2);
-        CancelInvoke("ClickScreenActice");
-        Invoke("ClickScreenActice",1);
+        CancelInvoke("ClickScreenHide");
+        Invoke("ClickScreenHide",1);
     }
 
-    void ClickScreenActice()
+    void ClickScreenHide()
     {
         clickGameObgect.SetActive(false);
     }
 
-    public void StarsNumUpdata()
+    public void StarsNumUpdate()
     {
         starsNumText.text = string.Format("{0}/{1}", GameController.GetGameController().CurStarsNumber, GameController.GetGameController().StarsNumber);
     }
 
-    public virtual void TimeUpdata(float time)
+    public virtual void TimeUpdate(float time)
     {
         // Whole seconds and hundredths: 12.5 becomes 12 and 50, shown as "12:50". The hundredths
         // are not zero-padded.
-        int miao = (int)(time * 100/ 100);
-        int miaos = (int)(time * 100% 100);
-        timeText.text = string.Format("{0}:{1}", miao, miaos);
+        int seconds = (int)(time * 100/ 100);
+        int hundredths = (int)(time * 100% 100);
+        timeText.text = string.Format("{0}:{1}", seconds, hundredths);
     }
 
-    public virtual void JdTextUpdata(Transform _trans)
+    public virtual void ProgressUpdate(Transform _trans)
     {
         if (Player.instance.transform == _trans)
         {
@@ -175,7 +175,7 @@ public class CanvasScript : MonoBehaviour {
             // Fraction of the distance from the player's start x to the Finish-tagged object, e.g.
             // start 0, finish 200, x 50 gives 0.25. Calls for any transform other than the player
             // are ignored.
-            jdImage.fillAmount = (_trans.position.x - playStartX) / (playStartend - playStartX);
+            progressImage.fillAmount = (_trans.position.x - playStartX) / (playEndX - playStartX);
         }
     }
 
@@ -194,7 +194,7 @@ public class CanvasScript : MonoBehaviour {
         audioSource.PlayOneShot(fail);
     }
 
-    public virtual void VedioAD()
+    public virtual void VideoAD()
     {
         // typeADShow 2 means the interstitial was shown here. 1 defers it to Replay, NextLevel or
         // NextStcret, and 0 (below WinAdLevel) means no ad.
@@ -246,42 +246,42 @@ public class CanvasScript : MonoBehaviour {
             }
         }
 
-        Invoke("VedioAD", 0.1f);
+        Invoke("VideoAD", 0.1f);
 
         // Writes the pass flags to disk right away rather than at quit.
         PlayerPrefs.Save();
 
         levelCompleteGO.SetActive(true);
-        float jd = GameController.GetGameController().LevelCurStarsNumber;
-        float jdmax = GameController.GetGameController().LevelStarsNumber;
-        // jdmax is reused as the collected fraction, and a level with no stars counts as full. For
+        float picked = GameController.GetGameController().LevelCurStarsNumber;
+        float total = GameController.GetGameController().LevelStarsNumber;
+        // The collected fraction, where a level with no stars counts as full. For
         // example, 7 of 10 gives 0.7, shown as 70% with 2 stars.
-        jdmax = (jdmax == 0) ? 1 : jd / jdmax;
+        float share = (total == 0) ? 1 : picked / total;
 
-        Image img_jd = levelCompleteGO.transform.Find("StarsJdt/jdt").GetComponent<Image>();
-        img_jd.fillAmount = jdmax;
+        Image shareBar = levelCompleteGO.transform.Find("StarsJdt/jdt").GetComponent<Image>();
+        shareBar.fillAmount = share;
 
         // The cast truncates, so 0.799 becomes 79 and earns 2 stars, not 3.
-        int jd2 = (int)(jdmax * 100);
-        Text text_jd = levelCompleteGO.transform.Find("StarsJdt/Text").GetComponent<Text>();
-        text_jd.text = jd2.ToString() + "%";
+        int percent = (int)(share * 100);
+        Text shareText = levelCompleteGO.transform.Find("StarsJdt/Text").GetComponent<Text>();
+        shareText.text = percent.ToString() + "%";
 
         starsImageList.Clear();
-        Image img_jd3 = levelCompleteGO.transform.Find("Stars/1/Image").GetComponent<Image>();
-        starsImageList.Add(img_jd3);
-        img_jd3 = levelCompleteGO.transform.Find("Stars/2/Image").GetComponent<Image>();
-        starsImageList.Add(img_jd3);
-        img_jd3 = levelCompleteGO.transform.Find("Stars/3/Image").GetComponent<Image>();
-        starsImageList.Add(img_jd3);
+        Image starImage = levelCompleteGO.transform.Find("Stars/1/Image").GetComponent<Image>();
+        starsImageList.Add(starImage);
+        starImage = levelCompleteGO.transform.Find("Stars/2/Image").GetComponent<Image>();
+        starsImageList.Add(starImage);
+        starImage = levelCompleteGO.transform.Find("Stars/3/Image").GetComponent<Image>();
+        starsImageList.Add(starImage);
 
         // 80% or more gives 3 stars, 50% or more gives 2, anything else 1. starRating - 1 then
         // indexes StarReward, so it needs at least three entries.
         starRating = 1;
-        if (jd2 >= 80)
+        if (percent >= 80)
         {
             starRating = 3;
         }
-        else  if (jd2 >= 50)
+        else  if (percent >= 50)
         {
             starRating = 2;
         }
@@ -292,8 +292,8 @@ public class CanvasScript : MonoBehaviour {
         for (int i = 0; i < 3; i++)
         {
             string str = string.Format("play/{0}/Text", (i + 1));
-            Text text_jd2 = levelCompleteGO.transform.Find(str).GetComponent<Text>();
-            text_jd2.text = "PLAY" + Random.Range(1, 1000).ToString();
+            Text playText = levelCompleteGO.transform.Find(str).GetComponent<Text>();
+            playText.text = "PLAY" + Random.Range(1, 1000).ToString();
         }
 
         Text text_num = levelCompleteGO.transform.Find("reward/num").GetComponent<Text>();
@@ -322,7 +322,7 @@ public class CanvasScript : MonoBehaviour {
             }
             else
             {
-                levelCompleteGO.transform.Find("NextStcret/NextStcret").GetComponent<Image>().fillAmount = (((float)Prefs.CurLevel % (float)ConfigController.Config.MaxSecret) / ConfigController.Config.MaxSecret);
+                levelCompleteGO.transform.Find("NextStcret/NextStcret").GetComponent<Image>().fillAmount = (((float)Prefs.CurLevel % ConfigController.Config.MaxSecret) / ConfigController.Config.MaxSecret);
                 levelCompleteGO.transform.Find("NextStcret/NextStcret").GetComponent<Button>().enabled = false;
             }
         }
@@ -461,28 +461,28 @@ public class CanvasScript : MonoBehaviour {
 
 
         // The lose panel always shows 0% and no stars.
-        float jd = 0;
-        Image img_jd = Over.transform.Find("StarsJdt/jdt").GetComponent<Image>();
-        img_jd.fillAmount = jd;
+        float share = 0;
+        Image shareBar = Over.transform.Find("StarsJdt/jdt").GetComponent<Image>();
+        shareBar.fillAmount = share;
 
-        int jd2 = (int)(jd * 100);
-        Text text_jd = Over.transform.Find("StarsJdt/Text").GetComponent<Text>();
-        text_jd.text = jd2.ToString() + "%";
+        int percent = (int)(share * 100);
+        Text shareText = Over.transform.Find("StarsJdt/Text").GetComponent<Text>();
+        shareText.text = percent.ToString() + "%";
 
         List<Image> starsImageList = new List<Image>();
-        Image img_jd3 = Over.transform.Find("Stars/1/Image").GetComponent<Image>();
-        starsImageList.Add(img_jd3);
-        img_jd3 = Over.transform.Find("Stars/2/Image").GetComponent<Image>();
-        starsImageList.Add(img_jd3);
-        img_jd3 = Over.transform.Find("Stars/3/Image").GetComponent<Image>();
-        starsImageList.Add(img_jd3);
+        Image starImage = Over.transform.Find("Stars/1/Image").GetComponent<Image>();
+        starsImageList.Add(starImage);
+        starImage = Over.transform.Find("Stars/2/Image").GetComponent<Image>();
+        starsImageList.Add(starImage);
+        starImage = Over.transform.Find("Stars/3/Image").GetComponent<Image>();
+        starsImageList.Add(starImage);
 
         int  overRating = 1;
-        if (jd2 >= 80)
+        if (percent >= 80)
         {
             overRating = 3;
         }
-        else if (jd2 >= 50)
+        else if (percent >= 50)
         {
             overRating = 2;
         }
@@ -490,8 +490,8 @@ public class CanvasScript : MonoBehaviour {
         for (int i = 0; i < 3; i++)
         {
             string str = string.Format("play/{0}/Text", (i + 1));
-            Text text_jd2 = Over.transform.Find(str).GetComponent<Text>();
-            text_jd2.text = "PLAY" + Random.Range(1, 1000).ToString();
+            Text playText = Over.transform.Find(str).GetComponent<Text>();
+            playText.text = "PLAY" + Random.Range(1, 1000).ToString();
         }
 
         if (SceneManager.GetActiveScene().name.Contains("s"))

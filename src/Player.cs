@@ -625,7 +625,7 @@ public class Player : MonoBehaviour, PlayData
 			}
 		}
 
-		cScript.TimeUpdata(gameTime);
+		cScript.TimeUpdate(gameTime);
 		// Replay advances one recorded frame per physics step, the same rate frames were recorded
 		// at. WinGame runs once the frames run out.
 		if (isVideo)
@@ -635,7 +635,7 @@ public class Player : MonoBehaviour, PlayData
 				if (movieTimeCur < actionTimeRec.Count)
 				{
 					gameTime += Time.deltaTime;
-					cScript.JdTextUpdata(transform);
+					cScript.ProgressUpdate(transform);
 					PlayerMovieData playerMovieData = actionTimeRec[movieTimeCur];
 					transform.position = playerMovieData.p / 100;
 					Vector3 hookPoint = playerMovieData.c / 100;
@@ -697,7 +697,7 @@ public class Player : MonoBehaviour, PlayData
 					playerMovieData.p = transform.position;
 					playerMovieData.a = transform.rotation;
 					actionTimeRec.Add(playerMovieData);
-					cScript.JdTextUpdata(transform);
+					cScript.ProgressUpdate(transform);
 				}
 			}
 			

@@ -102,7 +102,7 @@ using UnityEngine.SceneManagement;
 			Destroy(gameObject.transform.parent.gameObject);
 			return;
 		}	
-		cScript.JdTextUpdata(transform);
+		cScript.ProgressUpdate(transform);
 		gameTime += Time.deltaTime;
 		PlayerMovieData data = actionTimeRec[movieTimeCur];
 		// Recorded positions, anchors and rotation are stored times 100, e.g. p.x 250 becomes 2.5

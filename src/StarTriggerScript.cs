@@ -18,7 +18,7 @@ public class StarTriggerScript : MonoBehaviour
 			GameController.GetGameController().CurStarsNumber++;
 			CanvasScript cScript = FindObjectOfType<CanvasScript>();
 			cScript.audioSource.PlayOneShot(cScript.stars);
-			cScript.StarsNumUpdata();
+			cScript.StarsNumUpdate();
 			gameObject.SetActive(false);
 		}
 	}
