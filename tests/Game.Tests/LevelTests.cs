@@ -7,7 +7,7 @@ using Xunit;
 public class LevelTests : Harness
 {
     [Fact]
-    public void J1_TapsAndReleasesWinLevelOneWithOneStarGoldAndTheClearRecorded()
+    public void TapsAndReleasesWinLevelOneWithOneStarGoldAndTheClearRecorded()
     {
         int runs = Scenes.server.RunsOf("1");
         Load("1");
@@ -38,7 +38,7 @@ public class LevelTests : Harness
     }
 
     [Fact]
-    public void J2_DoingNothingLosesWithTheFailSoundThenTheOverPanelAndUploadsTheLoss()
+    public void DoingNothingLosesWithTheFailSoundThenTheOverPanelAndUploadsTheLoss()
     {
         int runs = Scenes.server.RunsOf("1");
         Load("1");
@@ -123,7 +123,7 @@ public class LevelTests : Harness
     }
 
     [Fact]
-    public void J13_CameraFollowsTheBallScrollsTheBackgroundsAndRaceCameraZooms()
+    public void CameraFollowsTheBallScrollsTheBackgroundsAndRaceCameraZooms()
     {
         Prefs.CurBGSkin = 2;
         Prefs.CurLevel = 7;
@@ -149,7 +149,7 @@ public class LevelTests : Harness
     }
 
     [Fact]
-    public void J14_PlatformAnimatesOnContactAndTheBouncePlatformLaunchesTheBall()
+    public void PlatformAnimatesOnContactAndTheBouncePlatformLaunchesTheBall()
     {
         Load("1");
         Put(13, -3);
@@ -169,7 +169,7 @@ public class LevelTests : Harness
     }
 
     [Fact]
-    public void J16_HoldingCWhileReleasingRSavesTheRunAndEscapeTwiceQuits()
+    public void HoldingCWhileReleasingRSavesTheRunAndEscapeTwiceQuits()
     {
         Load("1");
         QuickLoss();
@@ -185,7 +185,7 @@ public class LevelTests : Harness
     }
 
     [Fact]
-    public void J18_HudShowsLevelStarsProgressTheTapMarkerAndTheGuide()
+    public void HudShowsLevelStarsProgressTheTapMarkerAndTheGuide()
     {
         Prefs.CurLevel = 2;
         Load("2");

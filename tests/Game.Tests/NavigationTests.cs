@@ -6,7 +6,7 @@ using Xunit;
 public class NavigationTests : Harness
 {
     [Fact]
-    public void J8_ReplayLevelSelectionAndHomeLoadTheirScenesAndOnlyClearedLevelsOpen()
+    public void ReplayLevelSelectionAndHomeLoadTheirScenesAndOnlyClearedLevelsOpen()
     {
         Load("1");
         QuickWin();
@@ -69,7 +69,7 @@ public class NavigationTests : Harness
     }
 
     [Fact]
-    public void J9_RewardedVideosSkipTheLevelDoubleTheGoldAndStartTheNextWithTheMagnet()
+    public void RewardedVideosSkipTheLevelDoubleTheGoldAndStartTheNextWithTheMagnet()
     {
         Load("1");
         QuickLoss();
@@ -86,7 +86,7 @@ public class NavigationTests : Harness
     }
 
     [Fact]
-    public void J10_VideoMagnetRetryStartsTheLevelWithTheWideMagnetReachUntilTheRunEnds()
+    public void VideoMagnetRetryStartsTheLevelWithTheWideMagnetReachUntilTheRunEnds()
     {
         Load("1");
         QuickLoss();
@@ -105,7 +105,7 @@ public class NavigationTests : Harness
     }
 
     [Fact]
-    public void J17_LevelFourClearReportsItsMilestoneAPurchaseIsTrackedAndEventsReachTheServer()
+    public void LevelFourClearReportsItsMilestoneAPurchaseIsTrackedAndEventsReachTheServer()
     {
         Prefs.CurLevel = 4;
         Load("4");

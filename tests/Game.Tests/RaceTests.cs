@@ -22,7 +22,7 @@ public class RaceTests : Harness
     }
 
     [Fact]
-    public void J7_RaceAgainstServerAndLocalGhostsRanksTheFinishersAndGoesOnToTheNextRace()
+    public void RaceAgainstServerAndLocalGhostsRanksTheFinishersAndGoesOnToTheNextRace()
     {
         Prefs.RaceLevel = Prefs.PassRaceLevel = 4;
         for (int i = 1; i <= 5; i++) UserData.GetManager().SaveRecJson("203-" + i, Recording(41, 2000)); // 40 s

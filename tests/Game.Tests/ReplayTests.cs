@@ -8,7 +8,7 @@ using Xunit;
 public class ReplayTests : Harness
 {
     [Fact]
-    public void J3_ReplayMovieShowsTheMoviePanelAndSkipEndsItInTheCompletePanel()
+    public void ReplayMovieShowsTheMoviePanelAndSkipEndsItInTheCompletePanel()
     {
         Load("1");
         WinByTaps();
@@ -43,7 +43,7 @@ public class ReplayTests : Harness
     }
 
     [Fact]
-    public void J4_GamePlayButtonPlaysTheStoredDemoRunInMovieMode()
+    public void GamePlayButtonPlaysTheStoredDemoRunInMovieMode()
     {
         UserData.GetManager().SaveRecJson("1-1", Recording(41, 100));
         Load("1");
@@ -56,7 +56,7 @@ public class ReplayTests : Harness
     }
 
     [Fact]
-    public void J5_FiveLocalGhostsReplayTheirStoredRunsAndLeaveAtTheEnd()
+    public void FiveLocalGhostsReplayTheirStoredRunsAndLeaveAtTheEnd()
     {
         for (int i = 1; i <= 5; i++) UserData.GetManager().SaveRecJson("150-" + i, Recording(10 * i, 100));
         Prefs.RaceLevel = 90; // scenes over 100 also ask the server for race ghosts: none for this race
@@ -70,7 +70,7 @@ public class ReplayTests : Harness
     }
 
     [Fact]
-    public void J6_ServerGhostFetchesTheFirstStoredRunOfTheLevelAndPlaysIt()
+    public void ServerGhostFetchesTheFirstStoredRunOfTheLevelAndPlaysIt()
     {
         UrlController.instance.SetLevelData(0, "60", 3, 0, Recording(30, 100));
         Assert.True(SpinWait.SpinUntil(() => Scenes.server.RunsOf("60") == 1, 5000));

@@ -14,7 +14,7 @@ public class SkinTests : Harness
     }
 
     [Fact]
-    public void J11_ClearingLevelOneUnlocksItsSkinAndEquipNowWearsIt()
+    public void ClearingLevelOneUnlocksItsSkinAndEquipNowWearsIt()
     {
         Load("1");
         QuickWin();
@@ -40,7 +40,7 @@ public class SkinTests : Harness
     }
 
     [Fact]
-    public void J12_ShopListsCoinSkinsWithFramesAndPricesBuysOneAndReturnCloses()
+    public void ShopListsCoinSkinsWithFramesAndPricesBuysOneAndReturnCloses()
     {
         OpenShop(150);
         Assert.Equal("frameSelect", ImageAt(Coins + "1").sprite.name);
@@ -110,7 +110,7 @@ public class SkinTests : Harness
     }
 
     [Fact]
-    public void J15_ShopBackgroundScrollsAndWrapsAndLevelLayersKeepTheFraction()
+    public void ShopBackgroundScrollsAndWrapsAndLevelLayersKeepTheFraction()
     {
         OpenShop(0);
         Frames(149);
