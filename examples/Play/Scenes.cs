@@ -107,7 +107,7 @@ public static class Scenes
         Art(Prefab("Prefab/JianTou", Obj("JianTou")));
         Art(Prefab("Prefab/GoldEffect", Obj("GoldEffect")));
         Art(Obj("genghuan", Prefab("Prefab/PlayCamera", Obj("PlayCamera")).transform, active: false));
-        for (int i = 1; i <= 9; i++) Art(Prefab($"play/character{i}01", Obj($"character{i}01")));
+        for (int i = 1; i <= Prefs.SkinNumber; i++) Art(Prefab($"play/character{i}01", Obj($"character{i}01")));
         foreach (var ghost in new[] { "PlayerClone", "PlayerReplay" })
         {
             var root = Prefab("Prefab/" + ghost, Obj(ghost));
